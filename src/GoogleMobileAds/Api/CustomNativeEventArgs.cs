@@ -1,0 +1,9 @@
+using System;
+
+namespace GoogleMobileAds.Api
+{
+    public class CustomNativeEventArgs : EventArgs
+    {
+        public CustomNativeTemplateAd nativeAd { get; set; }
+    }
+}

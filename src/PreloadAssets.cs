@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "PreloadAssets")]
+public class PreloadAssets:ScriptableObject {
+ [SerializeField] ScriptableObject[] _assets;
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class RecordButton : MonoBehaviour {
+	private bool _isRecording;
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class TweenTransformSize : MonoBehaviour {
+
+
+	void Start () {
+		
+	}
+	
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+namespace UAnimation
+{
+    [AddComponentMenu("Tween/TweenMove")]
+    public class TweenMove : TweenBase
+    {
+        public Vector3 delta;
+        public override void Play()
+        {
+            Tween.Make(availableTarget).Duration(time).Ease(availableEaseFunc).IgnoreSystemTimeScale(ignoreTimeScale).Move(delta).Go(onComplete);
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+namespace UAnimation
+{
+    [CreateAssetMenu(menuName ="Animations/MoveBy")]
+    public class TweenMoveByAnimation : TweenAnimationBase
+    {
+        public Vector3 delta;
+        public override void Play(GameObject go )
+        {
+            Tween.Make(go).Duration(duration).Delay(delay).IgnoreSystemTimeScale(ignoreTimeScale).Ease(ease.func).Move(delta).Go(onComplete);
+        }
+    }
+
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+namespace UAnimation
+{
+    [AddComponentMenu("Tween/TweenMoveTo")]
+    public class TweenMoveTo : TweenBase
+    {
+        [Tooltip("目标位置")]
+        public Vector3 position = Vector3.one;
+
+        public override void Play()
+        {
+            Tween t = Tween.Make(availableTarget).Duration(time).Ease(availableEaseFunc).MoveTo(position).IgnoreSystemTimeScale(ignoreTimeScale).Go(onComplete);
+        }
+    }
+
+}

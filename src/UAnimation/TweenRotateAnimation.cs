@@ -1,0 +1,20 @@
+using UnityEngine;
+using UAnimation;
+namespace UAnimation
+{
+	[CreateAssetMenu(menuName = "Animations/Rotate")]
+	public class TweenRotateAnimation : TweenAnimationBase
+	{
+		public Vector3 from;
+		public Vector3 to;
+
+		public override void Play(GameObject go)
+		{
+			var f = from;
+			var t = to;
+			go.transform.localRotation = Quaternion.Euler(f);
+			Tween.Make(go).Duration(duration).Delay(delay).RotateTo(t)
+				.IgnoreSystemTimeScale(ignoreTimeScale).Mode(tweenMode).Ease(ease.func).Go(onComplete);
+		}
+	}
+}

@@ -1,0 +1,13 @@
+/*
+ * Builds the App Store page address for an app ID.
+ */
+using UnityEngine;
+
+public class iOSUtils
+{
+    public static string GetAppDownloadUrl( string appID )
+    {
+        return string.Format("https://itunes.apple.com/app/id{0}", appID);
+    }
+
+}
