@@ -62,6 +62,17 @@ public class ShareBehaviour : MonoBehaviour {
 
 	#endregion
 
+	public void InviteFriends() {
+		if (Boot.IsChineseVersion) {
+			shareSDK.ShareContent (cn.sharesdk.unity3d.PlatformType.SinaWeibo, CreateCommonInviteFriend ());
+			shareSDK.ShareContent (cn.sharesdk.unity3d.PlatformType.WeChat, CreateWechatInviteFriend ());
+			shareSDK.ShareContent (cn.sharesdk.unity3d.PlatformType.WeChatMoments, CreateWechatInviteFriend ());
+		} else {
+			shareSDK.ShareContent (cn.sharesdk.unity3d.PlatformType.Twitter, CreateCommonInviteFriend ());
+			shareSDK.ShareContent (cn.sharesdk.unity3d.PlatformType.Facebook, CreateFBInviteFriend ());
+		}
+	}
+
 	public void ShareToAll(int step,string levelName,bool passed) {
 		StartCoroutine (_ShareToAll (step,levelName,passed));
 	}
