@@ -186,6 +186,8 @@ namespace UnityEngine
             }
             StepCoroutines(false);
             foreach (var mb in s_Behaviours.ToList()) if (mb.m_EnabledSent && mb.m_Started) SendMessage(mb, "LateUpdate");
+            foreach (var mb in s_Behaviours.ToList()) if (mb.m_EnabledSent && mb.m_Started) SendMessage(mb, "OnGUI");
+            GUI.s_Clicks.Clear();
             StepCoroutines(true);
             Input.s_KeysDown.Clear();
             foreach (var d in s_DestroyQueue.Where(x => x.Value <= Time.time).ToList())
@@ -276,7 +278,16 @@ namespace UnityEngine
                 return s_Persistent;
             }
         }
-        public static string dataPath { get { return Env("UNITY_DATA_PATH", Path.Combine(AppContext.BaseDirectory, "Assets")); } }
+        // The project's Assets folder: UNITY_DATA_PATH, else the nearest "Assets" folder above the program.
+        public static string dataPath
+        {
+            get
+            {
+                var dir = new DirectoryInfo(AppContext.BaseDirectory);
+                while (dir != null && !Directory.Exists(Path.Combine(dir.FullName, "Assets"))) dir = dir.Parent;
+                return Env("UNITY_DATA_PATH", Path.Combine(dir == null ? AppContext.BaseDirectory : dir.FullName, "Assets"));
+            }
+        }
         public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
         public static SystemLanguage systemLanguage
         {
