@@ -19,15 +19,17 @@ namespace UnityEngine.Events
         {
             public Object target;
             public string methodName;
+            public object argument;
         }
 
         [NonSerialized] internal List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
         [NonSerialized] protected Delegate m_Runtime;
 
         // What the inspector does when a listener is wired to an event (UnityEditor.Events.UnityEventTools).
-        public void AddPersistentListener(Delegate call)
+        // With an argument: a call that passes the value set in the inspector.
+        public void AddPersistentListener(Delegate call, object argument = null)
         {
-            m_PersistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name });
+            m_PersistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name, argument = argument });
         }
         public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
         public Object GetPersistentTarget(int index) { return m_PersistentCalls[index].target; }
@@ -40,7 +42,7 @@ namespace UnityEngine.Events
             foreach (var c in m_PersistentCalls)
             {
                 Object t;
-                copy.m_PersistentCalls.Add(new PersistentCall { target = c.target != null && map.TryGetValue(c.target, out t) ? t : c.target, methodName = c.methodName });
+                copy.m_PersistentCalls.Add(new PersistentCall { target = c.target != null && map.TryGetValue(c.target, out t) ? t : c.target, methodName = c.methodName, argument = c.argument });
             }
             return copy;
         }
@@ -50,9 +52,10 @@ namespace UnityEngine.Events
             foreach (var c in m_PersistentCalls.ToList())
             {
                 if (!c.target) continue;
+                var callArgs = c.argument != null ? new[] { c.argument } : args;
                 var m = c.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .Where(x => x.Name == c.methodName).OrderBy(x => x.GetParameters().Length == args.Length ? 0 : 1).First();
-                m.Invoke(c.target, m.GetParameters().Length == args.Length ? args : new object[m.GetParameters().Length]);
+                    .Where(x => x.Name == c.methodName).OrderBy(x => x.GetParameters().Length == callArgs.Length ? 0 : 1).First();
+                m.Invoke(c.target, m.GetParameters().Length == callArgs.Length ? callArgs : new object[m.GetParameters().Length]);
             }
             if (m_Runtime != null) m_Runtime.DynamicInvoke(args);
         }

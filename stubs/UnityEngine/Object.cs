@@ -169,12 +169,11 @@ namespace UnityEngine
                 ReplaceTransform(rt);
                 return rt;
             }
-            foreach (var req in componentType.GetCustomAttributes(typeof(RequireComponent), true).Cast<RequireComponent>())
-                foreach (var r in new[] { req.m_Type0 })
-                    if (r != null && GetComponent(r) == null) AddComponent(r);
             var c = (Component)Activator.CreateInstance(componentType);
             Serializer.FillDefaults(c);
             AttachComponent(c);
+            foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+                if (req.m_Type0 != null && GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             if (activeInHierarchy) Player.AwakeAndEnable(c);
             return c;
         }
