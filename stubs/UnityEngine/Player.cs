@@ -231,7 +231,8 @@ namespace UnityEngine
             if (!s_RanRuntimeInit)
             {
                 s_RanRuntimeInit = true;
-                foreach (var m in AppDomain.CurrentDomain.GetAssemblies().SelectMany(SafeTypes)
+                // As Unity: the game's script assemblies (those built against the engine), not every loaded one.
+                foreach (var m in AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetReferencedAssemblies().Any(r => r.Name == "UnityEngine")).SelectMany(SafeTypes)
                     .SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                     .Where(m => m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute), false)))
                     m.Invoke(null, null);
