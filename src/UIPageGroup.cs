@@ -67,6 +67,10 @@ public class UIPageGroup
         }
 
         _pageStack.Add(new UIPageMeta() { pageUrl = pageURL, visible = true });
+        if (_scene.onPageTransition != null)
+        {
+            _scene.onPageTransition(preName, pageURL);
+        }
         if (debugOn)
         {
             preName = preName == null ? "Empty" : preName;
@@ -154,6 +158,10 @@ public class UIPageGroup
         if (targetUrl != null)
         {
             _scene.EnsurePage(targetUrl).Show();
+        }
+        if (_scene.onPageTransition != null)
+        {
+            _scene.onPageTransition(preURL, targetUrl);
         }
 
         if (debugOn)

@@ -267,7 +267,7 @@ public partial class UIScene
             groupIndex = i;
             var group = _pageGroupStack.ElementAt(groupIndex);
             pageIndex = group.LastIndexOfPage(pageName);
-            if (pageIndex > 0)
+            if (pageIndex >= 0)
             {
                 return;
             }

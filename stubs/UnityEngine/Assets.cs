@@ -133,6 +133,7 @@ namespace UnityEngine
     {
         readonly byte[] m_Bytes;
         internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
+        public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text)) { }
         public byte[] bytes { get { return m_Bytes; } }
         public string text { get { return new StreamReader(new MemoryStream(m_Bytes), Encoding.UTF8, true).ReadToEnd(); } }
     }

@@ -230,6 +230,8 @@ namespace UnityEngine
         internal bool m_Awoken, m_EnabledSent, m_Started;
         public GameObject gameObject { get { return m_GameObject; } }
         public virtual Transform transform { get { return m_GameObject.transform; } }
+        // As Unity: a component's name is its GameObject's name (UIAssemblyCache renames a loaded page through it).
+        public override string name { get { return m_GameObject != null ? m_GameObject.name : base.name; } set { if (m_GameObject != null && m_GameObject.name != value) m_GameObject.name = value; base.name = value; } }
         public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }

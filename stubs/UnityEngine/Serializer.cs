@@ -63,11 +63,16 @@ namespace UnityEngine
         static void FillFields(object target, int depth)
         {
             foreach (var f in SerializedFields(target.GetType()))
-                if (f.GetValue(target) == null)
+            {
+                var v = f.GetValue(target);
+                if (v == null)
                 {
-                    var v = DefaultFor(f.FieldType, depth);
+                    v = DefaultFor(f.FieldType, depth);
                     if (v != null) f.SetValue(target, v);
                 }
+                else if (f.FieldType.IsClass && !(v is string) && !(v is Object) && ElementType(f.FieldType) == null && depth < MaxDepth)
+                    FillFields(v, depth + 1);
+            }
         }
 
         // ---- Instantiate ----
