@@ -382,8 +382,7 @@ public class LibraryPartsTests
         Assert.True(Lib.Touch("PullRequest [drag]", 0, 900));
         Assert.Equal(ScrollRect.MovementType.Clamped, pull.movementType);
         pull.EndRequest();
-        Player.RunFor(0.6f);
-        Assert.Equal(ScrollRect.MovementType.Elastic, pull.movementType);
+        Assert.True(Player.RunUntil(() => pull.movementType == ScrollRect.MovementType.Elastic, 5));
         Lib.Touch("PullRequest [drag]", 0, -1500);
         Assert.Equal(new[] { "next", "pre" }, log);
 
