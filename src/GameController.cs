@@ -240,7 +240,14 @@ public class GameController
 		//reset tutorial
 		tutorialStep = 0;
 		//reset game
-		_save = MapSaveManager.Reset(_save.index);
+		if(_replayMode)
+		{
+			LoadReplay(_replay,_save.index,replayUserName);
+		}
+		else
+		{
+			_save = MapSaveManager.Reset(_save.index);
+		}
 		if(onRefresh != null)
 		{
 			onRefresh.Invoke();

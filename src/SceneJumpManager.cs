@@ -265,7 +265,7 @@ public class SceneJumpManager : MonoBehaviour {
             asyncOp = SceneManager.LoadSceneAsync(toScene, LoadSceneMode.Single);
             asyncOp.allowSceneActivation = false;
         } else {
-            for (int i = 0; i < SceneManager.sceneCount; i++) {
+            for (int i = SceneManager.sceneCount - 1; i >= 0; i--) {
                 var s = SceneManager.GetSceneAt(i);
                 if (keepingScene.Contains(s.name)) {
                     continue;

@@ -227,7 +227,7 @@ public partial class UIScene
     {
         if (index >= 0)
         {
-            for (int i = 0; i < _pageGroupStack.Count; i++)
+            for (int i = _pageGroupStack.Count - 1; i >= 0; i--)
             {
                 var group = _pageGroupStack.ElementAt(i);
                 for (int j = 0; j < group.Count; j++)
@@ -243,7 +243,7 @@ public partial class UIScene
         }
         else
         {
-            for (int i = _pageGroupStack.Count - 1; i >= 0; i--)
+            for (int i = 0; i < _pageGroupStack.Count; i++)
             {
                 var group = _pageGroupStack.ElementAt(i);
                 for (int j = group.Count - 1; j >= 0; j--)

@@ -72,6 +72,9 @@ public class TweenTests
         Tween.Make(inWorld).SetMatrixWorld().MoveTo(new Vector3(15, 0, 0)).Duration(0.2f).Go(() => done++);
         Tween.Make(back).Move(new Vector3(6, 0, 0)).Duration(0.2f).OnCompleted(() => done++).GoInverse();
         Assert.Equal(new Vector3(9, 0, 0), back.transform.localPosition);
+        var scaled = Lib.Node("Scaled", parent.transform);
+        Tween.Make(scaled).SetMatrixSpace(space.transform).ScaleTo(Vector3.one, Vector3.one).Duration(0.2f).Go();
+        Near(new Vector3(2, 2, 2), scaled.transform.localScale); // a scale maps as a vector: no translation
         Assert.True(Player.RunUntil(() => done == 3, 2));
         Near(new Vector3(102, 4, 0), inSpace.transform.position);
         Near(new Vector3(5, 0, 0), inWorld.transform.localPosition);
@@ -146,7 +149,7 @@ public class TweenTests
         scale.duration = 0.3f;
         var fade = ScriptableObject.CreateInstance<TweenFadeAnimation>();
         fade.fromAlpha = 1;
-        fade.duration = 0.2f;
+        fade.duration = 0.5f; // ends last, so the bunch's end is reported from the fade
         var prefab = Lib.Prefab(go =>
         {
             go.AddComponent<Image>();

@@ -24,7 +24,8 @@ public class PlayTests
     }
 
     // A new player: level list, the tutorial on level 1 to its end page, back to the list, level 1 again, Next to
-    // level 2 and a few moves there, Refresh, Pre, then the replay of level 1 step by step to its end page.
+    // level 2 and a few moves there, Refresh, Pre, then the replay of level 1 step by step (restarted by Refresh
+    // after its first step) to its end page.
     static readonly Lazy<Played> Tutorial = new Lazy<Played>(() => Play(new GameRun(),
         "tap 2", "tap 4", "wait 1", "tap 25",                                                 // 1-4
         "drag 11 0 -250", "drag 7 250 0",                                                     // 5-6 refused
@@ -33,7 +34,7 @@ public class PlayTests
         "tap 27", "key Escape", "tap 4", "tap 22",                                            // 14-17
         "drag 4 0 -250", "drag 4 250 0", "drag 5 0 250", "drag 1 250 0",                     // 18-21 level 2
         "tap 17", "tap 15", "tap 11",                                                         // 22-24
-        "tap 18", "tap 18", "tap 18", "tap 18", "tap 18", "tap 18", "tap 18"));              // 25-31
+        "tap 18", "tap 16", "tap 18", "tap 18", "tap 18", "tap 18", "tap 18", "tap 18", "tap 18")); // 25-33
 
     // Sound and music off, Start, Escape back, Rate, Escape quits; then a second run: switches kept, sound on, Exit.
     static readonly Lazy<Played[]> Menu = new Lazy<Played[]>(() =>
@@ -169,10 +170,13 @@ public class PlayTests
         Assert.True(s[25].Has("Panel/Block(Clone) image:avatar_s_0 (440, 660)"));
         Assert.Equal("Steps:1", Steps(s[25]));
         Assert.Equal("Next", s[25].Text("PageReplay/Next/Text"));
-        Assert.Equal("PageReplay", s[30].Page);
-        Assert.Equal("Steps:5", Steps(s[30]));
-        Assert.Equal("PageReplayEnd", s[31].Page);
-        Assert.Equal("Solved in <color=#FF0000>5</color> steps", s[31].Text("PageReplayEnd/Text"));
+        Assert.Equal("Steps:0", Steps(s[26])); // Refresh starts the replay over
+        Assert.True(s[27].Has("Panel/Block(Clone) image:avatar_s_0 (440, 660)"));
+        Assert.Equal("Steps:1", Steps(s[27]));
+        Assert.Equal("PageReplay", s[32].Page);
+        Assert.Equal("Steps:5", Steps(s[32]));
+        Assert.Equal("PageReplayEnd", s[33].Page);
+        Assert.Equal("Solved in <color=#FF0000>5</color> steps", s[33].Text("PageReplayEnd/Text"));
     }
 
     [Fact]

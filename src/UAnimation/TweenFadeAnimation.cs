@@ -16,7 +16,7 @@ namespace UAnimation
                 .Mode(tweenMode)
                 .IgnoreSystemTimeScale(ignoreTimeScale)
                 .Ease(ease.func)
-                .Go();
+                .Go(onComplete);
         }
     }
 }
