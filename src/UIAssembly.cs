@@ -238,7 +238,7 @@ public class UIAssembly : MonoBehaviour
         }
         if (_hidingCoroutine != null)
         {
-            UIAssemblyCache.Instance.StopCoroutine(_hidingCoroutine);
+            StopCoroutine(_hidingCoroutine);
             _hidingCoroutine = null;
         }
     }

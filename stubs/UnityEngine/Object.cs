@@ -297,7 +297,8 @@ namespace UnityEngine
             var m = GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
             return StartCoroutine((IEnumerator)m.Invoke(this, null));
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) { routine.m_Done = true; m_Coroutines.Remove(routine); } }
+        // As Unity: only a coroutine running on this behaviour is stopped.
+        public void StopCoroutine(Coroutine routine) { if (routine != null && routine.m_Owner == this) { routine.m_Done = true; m_Coroutines.Remove(routine); } }
         public void StopCoroutine(IEnumerator routine) { StopCoroutine(m_Coroutines.FirstOrDefault(c => c.m_Root == routine)); }
         public void StopAllCoroutines() { foreach (var c in m_Coroutines) c.m_Done = true; m_Coroutines.Clear(); }
 
