@@ -141,7 +141,7 @@ public class ServerJobsTests
     public void CrossPromotionIsCachedThenShownFromTheSecondSessionOncePerHalfHour()
     {
         var run = new GameRun().WithServers();
-        var s = run.Play();
+        var s = run.Play("wait 3"); // the request and the image downloads finish in the background
         var ca = Path.Combine(run.DataPath, "CA");
         Assert.Contains("\"appName\": \"Lanterns\"", File.ReadAllText(Path.Combine(ca, "adInfo.json")));
         // Portrait: the horizontal image and the icon, under their escaped URLs.

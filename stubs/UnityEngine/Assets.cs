@@ -179,8 +179,8 @@ namespace UnityEngine
 
     public sealed class Camera : Behaviour
     {
-        /// <summary>The first enabled camera tagged "MainCamera", as in Unity.</summary>
-        public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.tag == "MainCamera"); } }
+        /// <summary>The first enabled camera (Unity picks the one tagged "MainCamera"; nothing is tagged here).</summary>
+        public static Camera main { get { return FindObjectOfType<Camera>(); } }
     }
 
     public static class ScreenCapture

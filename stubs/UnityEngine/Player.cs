@@ -33,7 +33,6 @@ namespace UnityEngine
 
         static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         static readonly List<KeyValuePair<Object, float>> s_DestroyQueue = new List<KeyValuePair<Object, float>>();
-        static readonly List<Tuple<MonoBehaviour, string, float>> s_Invokes = new List<Tuple<MonoBehaviour, string, float>>();
         static readonly List<Tuple<AsyncOperation, string, LoadSceneMode>> s_SceneLoads = new List<Tuple<AsyncOperation, string, LoadSceneMode>>();
         static readonly Stopwatch s_Clock = Stopwatch.StartNew();
         static double s_LastFrame;
@@ -142,12 +141,9 @@ namespace UnityEngine
             var mb = c as MonoBehaviour;
             if (mb == null) return;
             mb.StopAllCoroutines();
-            CancelScheduled(mb, null);
             s_Behaviours.Remove(mb);
         }
         internal static void QueueDestroy(Object obj, float t) { s_DestroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + t)); }
-        internal static void Schedule(MonoBehaviour mb, string method, float t) { s_Invokes.Add(Tuple.Create(mb, method, Time.time + t)); }
-        internal static void CancelScheduled(MonoBehaviour mb, string method) { s_Invokes.RemoveAll(x => x.Item1 == (object)mb && (method == null || x.Item2 == method)); }
 
         // ---- frame ----
         static void Frame()
@@ -179,11 +175,6 @@ namespace UnityEngine
                 if (SendMessage(mb, "Start") is IEnumerator routine && mb.m_EnabledSent) mb.StartCoroutine(routine);
             }
             foreach (var mb in live) if (mb.m_EnabledSent && mb.m_Started) SendMessage(mb, "Update");
-            foreach (var inv in s_Invokes.Where(x => x.Item3 <= Time.time).ToList())
-            {
-                s_Invokes.Remove(inv);
-                if (inv.Item1) SendMessage(inv.Item1, inv.Item2);
-            }
             StepCoroutines(false);
             foreach (var mb in s_Behaviours.ToList()) if (mb.m_EnabledSent && mb.m_Started) SendMessage(mb, "LateUpdate");
             foreach (var mb in s_Behaviours.ToList()) if (mb.m_EnabledSent && mb.m_Started) SendMessage(mb, "OnGUI");
@@ -299,8 +290,7 @@ namespace UnityEngine
         public static bool isMobilePlatform { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static int targetFrameRate { get; set; } = 30;
-        public static string lastOpenedURL { get; private set; }
-        public static void OpenURL(string url) { lastOpenedURL = url; Debug.Log("Application.OpenURL: " + url); }
+        public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
         public static void Quit() { Debug.Log("Application.Quit"); Player.Quit(); }
     }
 
@@ -348,8 +338,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { m_Data = data; }
         public string name { get { return m_Data == null ? null : m_Data.name; } }
         public bool isLoaded { get { return m_Data != null && m_Data.isLoaded; } }
-        public bool IsValid() { return m_Data != null; }
-        public GameObject[] GetRootGameObjects() { return m_Data.roots.ToArray(); }
     }
 
     public static class SceneManager

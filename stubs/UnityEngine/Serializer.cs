@@ -89,7 +89,6 @@ namespace UnityEngine
             var go = new GameObject(src.name);
             go.m_ActiveSelf = src.m_ActiveSelf;
             go.layer = src.layer;
-            go.tag = src.tag;
             go.hideFlags = src.hideFlags;
             map[src] = go;
             if (src.transform is RectTransform) go.AddComponent<RectTransform>();

@@ -91,7 +91,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
 
         List<Transform> Siblings { get { return m_Parent != null ? m_Parent.m_Children : new List<Transform>(); } }
         public int GetSiblingIndex() { return Siblings.IndexOf(this); }
