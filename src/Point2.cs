@@ -45,9 +45,4 @@ public struct Point2
     {
         return x ^ (y << 16);
     }
-
-    public override string ToString()
-    {
-        return "(" + x + ", " + y + ")";
-    }
 }

@@ -190,6 +190,7 @@ public class UIPageGroup
         {
             LogFormat("BackUntil ==> {0}", pageName);
         }
+        string fromURL = currentPageURL;
         while (!isEmpty)
         {
             string preName = currentPageURL;
@@ -205,6 +206,10 @@ public class UIPageGroup
                 item.visible = true;
                 _pageStack[_pageStack.Count - 1] = item;
                 _scene.EnsurePage(currentPageURL).Show();
+                if (_scene.onPageTransition != null)
+                {
+                    _scene.onPageTransition(fromURL, pageName);
+                }
                 return true;
             }
         }

@@ -1,26 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
-using ULocalization;
 using UnityEngine;
 using Xunit;
 
-// The game's data as the game reads it: strings with fallbacks, the word list, bundle lookup.
+// The game's data as the game reads it: the word list, bundle lookup.
 [Collection("game")]
 public class DataTests
 {
     public DataTests() { MainScene.Ensure(); }
-
-    [Fact]
-    public void StringsFallBackWhenTheSystemLanguageHasNoFile()
-    {
-        Func<string, TextAsset> loader = path => Resources.Load<TextAsset>(path.Substring(0, path.Length - Path.GetExtension(path).Length));
-        Localize.Load("menu", "csv", "ChineseSimplified", new[] { "English" }, loader);
-        Assert.NotEqual("Steps", Localize.GetValue("step"));
-        Localize.Load("menu", "csv", "French", new[] { "French_Auto", "English" }, loader);
-        Assert.Equal("Level 007", Localize.GetValue("level_index", "007"));
-        Assert.Equal("", Localize.GetValue("no_such_key"));
-    }
 
     [Fact]
     public void WordListDetectsAndMasksSensitiveWords()

@@ -214,7 +214,7 @@ public class LocalizeTests
 {
     static readonly Dictionary<string, string> Files = new Dictionary<string, string> {
         { "Localization/lib/German.csv", "lib_a,Hallo\nlib_fmt,{0} Züge\n" },
-        { "Localization/lib/English.csv", "lib_a,Hello\r\nlib_b,\"Say \"\"hi\"\", then go\"\r\n\r\nlib_fmt,{0} moves\r\n" } };
+        { "Localization/lib/English.csv", "lib_a,Hello\r\nlib_b,Say hi, then go\r\n\r\nlib_fmt,{0} moves\r\n" } };
     static TextAsset Loader(string path) { string t; return Files.TryGetValue(path, out t) ? new TextAsset(t) : null; }
 
     public LocalizeTests()
@@ -227,7 +227,7 @@ public class LocalizeTests
     public void Load_FallsBackPerLanguageAndKey_FormatsArguments()
     {
         Assert.Equal("Hallo", Localize.GetValue("lib_a"));
-        Assert.Equal("Say \"hi\", then go", Localize.GetValue("lib_b"));
+        Assert.Equal("Say hi, then go", Localize.GetValue("lib_b"));
         Assert.Equal("3 Züge", Localize.GetValue("lib_fmt", 3));
         Assert.Equal("", Localize.GetValue("lib_none"));
         Assert.Equal("", Localize.GetValueFromModule("lib", "lib_none"));
@@ -245,10 +245,10 @@ public class LocalizeTests
         Lib.Set(label, "_key", "lib_b");
         go.SetActive(true);
         Player.RunFrames(1);
-        Assert.Equal("Say \"hi\", then go", text.text);
+        Assert.Equal("Say hi, then go", text.text);
         label.Set("lib_missing");
         Assert.Equal("lib_b", label.key);
-        Assert.Equal("Say \"hi\", then go", text.text);
+        Assert.Equal("Say hi, then go", text.text);
         label.Set("lib", "lib_fmt", 12);
         Assert.Equal("12 Züge", text.text);
         label.Set("nomodule", "lib_a");

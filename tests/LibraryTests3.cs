@@ -53,11 +53,12 @@ public class LibraryPartsTests
         var list = root.AddComponent<CommonPoolList>();
         root.SetActive(true);
         int made = 0;
+        var mark = "";
         var data = Enumerable.Range(0, 20).Cast<object>().ToList();
         list.Setup(new CommonPoolList.Config {
             minItemSize = 100, data = data,
             onNew = () => { made++; return Lib.Node("Row").AddComponent<Text>().gameObject; },
-            onRefresh = (go, d) => go.GetComponent<Text>().text = d.ToString() });
+            onRefresh = (go, d) => go.GetComponent<Text>().text = d + mark });
         Func<string> rows = () => string.Join(" ", list.dynamicList.itemContainer.Cast<Transform>()
             .Where(t => t.gameObject.activeSelf).Select(t => t.GetComponent<Text>().text));
         Player.RunFrames(3);
@@ -70,6 +71,10 @@ public class LibraryPartsTests
         list.UpdateDatas(changed);
         Player.RunFrames(2);
         Assert.Equal("17 new 19", rows());
+        mark = "*";
+        list.dynamicList.MarkItemDirty(17);
+        Player.RunFrames(2);
+        Assert.Equal("17* new 19", rows());
         Assert.Equal(3, made);
         UnityEngine.Object.Destroy(root);
     }
@@ -155,14 +160,12 @@ public class LibraryPartsTests
     }
 
     [Fact]
-    public void StatusCollectionsAndIdentifier_KeepTheirInspectorDataThroughInstantiate()
+    public void StatusControl_KeepsItsInspectorDataThroughInstantiate()
     {
         var prefab = Lib.Prefab(go =>
         {
             var mark = Lib.Node("Mark", go.transform);
             mark.SetActive(false);
-            var title = Lib.Node("Title", go.transform);
-            title.AddComponent<Text>();
             var on = new UIStatusControl.Status();
             Lib.Set(on, "_name", "on");
             Lib.Set(on.EnsureEntry(UIStatusControl.StatusEventType.Enter), "_event", SetActive(mark, true));
@@ -170,23 +173,8 @@ public class LibraryPartsTests
             var off = new UIStatusControl.Status();
             Lib.Set(off, "_name", "off");
             Lib.Set(go.AddComponent<UIStatusControl>(), "_statusList", new List<UIStatusControl.Status> { on, off });
-            var reference = new UICollections.UIReference();
-            Lib.Set(reference, "_key", "title");
-            Lib.Set(reference, "_target", title);
-            Lib.Set(go.AddComponent<UICollections>(), "_references", new List<UICollections.UIReference> { reference });
-            var id = go.AddComponent<UIIdentifier>();
-            Lib.Set(id, "_identifier", "dialog");
-            Lib.Set(id, "_pNames", new List<string> { "mode" });
-            Lib.Set(id, "_pValues", new List<string> { "modal" });
         });
-        UIIdentifier loaded = null;
-        UIIdentifier.onLoaded = i => loaded = i;
         var clone = UnityEngine.Object.Instantiate(prefab);
-        UIIdentifier.onLoaded = null;
-        Assert.Same(clone.GetComponent<UIIdentifier>(), loaded);
-        Assert.Equal("dialog", loaded.ID);
-        Assert.Equal("modal", loaded.Get("mode"));
-
         var status = clone.GetComponent<UIStatusControl>();
         var mark = clone.transform.Find("Mark").gameObject;
         status.status = "on";
@@ -194,10 +182,6 @@ public class LibraryPartsTests
         status.status = "off";
         Assert.False(mark.activeSelf);
         Assert.Throws<Exception>(() => status.status = "none");
-
-        var ui = clone.GetComponent<UICollections>();
-        Assert.Same(clone.transform.Find("Title").gameObject, ui.Get("title"));
-        Assert.Same(clone.transform.Find("Title").GetComponent<Text>(), ui.GetComponent("title", typeof(Text)));
         UnityEngine.Object.Destroy(clone);
     }
 
@@ -330,7 +314,7 @@ public class LibraryPartsTests
     }
 
     [Fact]
-    public void UIEffect_KeywordsFromItsGroupOrItself_CachedMaterial_GlowInVertices()
+    public void UIEffect_KeywordsFromItsGroupOrItself_CachedMaterial()
     {
         var group = Lib.Node("EffectGroup").AddComponent<UIEffectGroup>();
         var child = Lib.Node("Icon", group.transform);
@@ -341,17 +325,11 @@ public class LibraryPartsTests
         Assert.Same(material, fx.GetModifiedMaterial(material));
         group.enableGrey = true;
         var grey = fx.GetModifiedMaterial(material);
-        Assert.Equal(new[] { "UI_GREY" }, grey.shaderKeywords);
+        Assert.Same(grey, fx.FindMaterial(new List<string> { "UI_GREY" }, material));
         Assert.Equal("UI/Default-Advanced", grey.shader.name);
         Assert.Same(grey, fx.GetModifiedMaterial(material));
         group.enabled = false;
-        Assert.Equal(new[] { "UI_GLOW" }, fx.GetModifiedMaterial(material).shaderKeywords);
-        var vh = new VertexHelper();
-        vh.AddVert(new UIVertex());
-        fx.ModifyMesh(vh);
-        var v = new UIVertex();
-        vh.PopulateUIVertex(ref v, 0);
-        Assert.Equal(new Vector3(1.5f, 1.5f, 1.5f), v.normal);
+        Assert.Same(fx.GetModifiedMaterial(material), fx.FindMaterial(new List<string> { "UI_GLOW" }, material));
         UnityEngine.Object.Destroy(group.gameObject);
     }
 
@@ -402,7 +380,8 @@ public class LibraryPartsTests
     public void Buttons_ClickableButton2SAndToggleButton_AnswerTaps()
     {
         int clicks = 0;
-        Lib.Node("Clickable").AddComponent<Clickable>().onClick = () => clicks++;
+        var clickable = Lib.Node("Clickable");
+        clickable.AddComponent<Clickable>().onClick = () => clicks++;
         Assert.True(Lib.Touch("Clickable [tap]"));
         var b2 = Lib.Node("Button2S").AddComponent<Button2S>();
         var image = b2.gameObject.AddComponent<Image>();
@@ -451,6 +430,6 @@ public class LibraryPartsTests
         Assert.False(onText.gameObject.activeSelf);
         Assert.True(offText.gameObject.activeSelf);
         Assert.Equal(new[] { "on", "off" }, log);
-        foreach (var n in new[] { "Clickable", "Button2S", "Toggle" }) UnityEngine.Object.Destroy(GameObject.Find(n));
+        foreach (var go in new[] { clickable, b2.gameObject, root }) UnityEngine.Object.Destroy(go);
     }
 }

@@ -1,7 +1,6 @@
 /*
  * The strings of one module in one language, read from a csv text: one "key,value" a line. The
- * value is everything after the first comma, so it may hold commas itself; a value wrapped in
- * double quotes loses them and has each doubled quote read as one. Blank lines are skipped.
+ * value is everything after the first comma, so it may hold commas itself. Blank lines are skipped.
  */
 using System;
 using System.Collections.Generic;
@@ -23,10 +22,7 @@ namespace ULocalization
                 if (comma < 0)
                     continue;
 
-                var value = line.Substring(comma + 1);
-                if (value.Length >= 2 && value[0] == '"' && value[value.Length - 1] == '"')
-                    value = value.Substring(1, value.Length - 2).Replace("\"\"", "\"");
-                _strings[line.Substring(0, comma).Trim()] = value;
+                _strings[line.Substring(0, comma).Trim()] = line.Substring(comma + 1);
             }
         }
 

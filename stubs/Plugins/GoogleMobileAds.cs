@@ -43,22 +43,21 @@ namespace GoogleMobileAds.Api
     {
     }
 
-    public class BannerView
+    // The stand-in's own: what BannerView and InterstitialAd share (each type keeps its own Calls).
+    public abstract class Ad<T>
     {
         public static readonly List<string> Calls = new List<string>();
 
-        readonly string adUnitId;
-        bool loaded;
+        protected readonly string adUnitId;
+        protected bool loaded;
 
-        // AdPosition lives in the game's assembly (src/GoogleMobileAds), which this one can't
-        // reference, so the position is taken as its enum value.
-        public BannerView(string adUnitId, AdSize adSize, Enum position)
+        protected Ad(string adUnitId, string settings)
         {
             this.adUnitId = adUnitId;
-            Record("new BannerView(" + adUnitId + ", " + adSize + ", " + position + ")");
+            Record("new " + typeof(T).Name + "(" + adUnitId + settings + ")");
         }
 
-        void Record(string call)
+        protected void Record(string call)
         {
             Calls.Add(call);
             Debug.Log("GoogleMobileAds." + call);
@@ -67,7 +66,16 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request)
         {
             loaded = true;
-            Record("BannerView.LoadAd(" + adUnitId + ")");
+            Record(typeof(T).Name + ".LoadAd(" + adUnitId + ")");
+        }
+    }
+
+    public class BannerView : Ad<BannerView>
+    {
+        // AdPosition lives in the game's assembly (src/GoogleMobileAds), which this one can't
+        // reference, so the position is taken as its enum value.
+        public BannerView(string adUnitId, AdSize adSize, Enum position) : base(adUnitId, ", " + adSize + ", " + position)
+        {
         }
 
         public void Show()
@@ -81,31 +89,12 @@ namespace GoogleMobileAds.Api
         }
     }
 
-    public class InterstitialAd
+    public class InterstitialAd : Ad<InterstitialAd>
     {
-        public static readonly List<string> Calls = new List<string>();
-
-        readonly string adUnitId;
-        bool loaded;
-
         public event EventHandler<EventArgs> OnAdClosed;
 
-        public InterstitialAd(string adUnitId)
+        public InterstitialAd(string adUnitId) : base(adUnitId, "")
         {
-            this.adUnitId = adUnitId;
-            Record("new InterstitialAd(" + adUnitId + ")");
-        }
-
-        void Record(string call)
-        {
-            Calls.Add(call);
-            Debug.Log("GoogleMobileAds." + call);
-        }
-
-        public void LoadAd(AdRequest request)
-        {
-            loaded = true;
-            Record("InterstitialAd.LoadAd(" + adUnitId + ")");
         }
 
         public bool IsLoaded()

@@ -122,11 +122,9 @@ namespace UnityEngine
 
     public sealed class Sprite : Object
     {
-        Texture2D m_Texture;
         Rect m_Rect;
-        public Texture2D texture { get { return m_Texture; } }
         public Rect rect { get { return m_Rect; } }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { m_Texture = texture, m_Rect = rect }; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { m_Rect = rect }; }
     }
 
     public class TextAsset : Object
@@ -169,12 +167,11 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        readonly List<string> m_Keywords = new List<string>();
         public Material(Shader shader) { this.shader = shader; name = shader ? shader.name : ""; }
-        public Material(Material source) { shader = source.shader; name = source.name; m_Keywords.AddRange(source.m_Keywords); }
+        public Material(Material source) { shader = source.shader; name = source.name; }
         public Shader shader { get; set; }
-        public string[] shaderKeywords { get { return m_Keywords.ToArray(); } }
-        public void EnableKeyword(string keyword) { if (!m_Keywords.Contains(keyword)) m_Keywords.Add(keyword); }
+        /// <summary>Nothing is drawn here: a keyword changes nothing.</summary>
+        public void EnableKeyword(string keyword) { }
     }
 
     public sealed class Camera : Behaviour

@@ -53,7 +53,6 @@ namespace UnityEngine
         public bool isDone { get { return m_IsDone; } }
         public string url { get { return m_Url; } }
         public string error { get { return m_Error; } }
-        public byte[] bytes { get { return m_Bytes; } }
         public string text { get { return new StreamReader(new MemoryStream(m_Bytes), Encoding.UTF8, true).ReadToEnd(); } }
         public Dictionary<string, string> responseHeaders { get { return m_Headers; } }
 

@@ -337,7 +337,6 @@ namespace UnityEngine.SceneManagement
         internal SceneData m_Data;
         internal Scene(SceneData data) { m_Data = data; }
         public string name { get { return m_Data == null ? null : m_Data.name; } }
-        public bool isLoaded { get { return m_Data != null && m_Data.isLoaded; } }
     }
 
     public static class SceneManager

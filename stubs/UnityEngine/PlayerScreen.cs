@@ -136,7 +136,6 @@ namespace UnityEngine
             for (int i = 1; i <= DragSteps && (dx != 0 || dy != 0); i++)
             {
                 var position = new Vector2(press.x + dx * i / DragSteps, press.y + dy * i / DragSteps);
-                e.delta = position - e.position;
                 e.position = position;
                 if (dragged == null) continue;
                 if (!dragging && (position - press).magnitude >= threshold)
@@ -152,7 +151,6 @@ namespace UnityEngine
                 }
                 if (dragging) Execute<IDragHandler>(dragged, h => h.OnDrag(e));
             }
-            e.delta = Vector2.zero;
             Execute<IPointerUpHandler>(pressed, h => h.OnPointerUp(e));
             bool clicked = clickable && pressed != null && pressed == HandlerOf<IPointerClickHandler>(go)
                 && Execute<IPointerClickHandler>(pressed, h => h.OnPointerClick(e));

@@ -37,16 +37,15 @@ namespace UnityEngine.Purchasing
         public static ConfigurationBuilder Instance(StandardPurchasingModule first) { return new ConfigurationBuilder(); }
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
-            m_Products.Add(new ProductDefinition(id, type));
+            m_Products.Add(new ProductDefinition(id));
             return this;
         }
     }
 
     public class ProductDefinition
     {
-        internal ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+        internal ProductDefinition(string id) { this.id = id; }
         public string id { get; private set; }
-        public ProductType type { get; private set; }
     }
 
     /// <summary>The price Unity's own fake store (used where no real store is) gives every product.</summary>
@@ -177,7 +176,7 @@ namespace UnityEngine
             public void ShowLeaderboardUI() { Debug.Log("Social: ShowLeaderboardUI (not signed in, nothing shown)"); }
         }
 
-        public static ISocialPlatform Active { get; set; } = new SignedOut();
+        public static ISocialPlatform Active { get; } = new SignedOut();
         public static ILocalUser localUser { get { return Active.localUser; } }
         public static void ReportScore(long score, string board, Action<bool> callback) { Active.ReportScore(score, board, callback); }
         public static void ShowLeaderboardUI() { Active.ShowLeaderboardUI(); }

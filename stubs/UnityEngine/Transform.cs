@@ -47,11 +47,6 @@ namespace UnityEngine
             get { return m_Parent == null ? localPosition : m_Parent.localToWorldMatrix.MultiplyPoint3x4(localPosition); }
             set { localPosition = m_Parent == null ? value : m_Parent.worldToLocalMatrix.MultiplyPoint3x4(value); }
         }
-        public Quaternion rotation
-        {
-            get { return m_Parent == null ? localRotation : m_Parent.rotation * localRotation; }
-        }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
 
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)

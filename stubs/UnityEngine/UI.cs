@@ -400,7 +400,6 @@ namespace UnityEngine.UI
 
     public struct UIVertex
     {
-        public Vector3 position;
         public Vector3 normal;
     }
 
@@ -408,7 +407,6 @@ namespace UnityEngine.UI
     {
         readonly System.Collections.Generic.List<UIVertex> m_Verts = new System.Collections.Generic.List<UIVertex>();
         public int currentVertCount { get { return m_Verts.Count; } }
-        public void AddVert(UIVertex v) { m_Verts.Add(v); }
         public void PopulateUIVertex(ref UIVertex vertex, int i) { vertex = m_Verts[i]; }
         public void SetUIVertex(UIVertex vertex, int i) { m_Verts[i] = vertex; }
     }
