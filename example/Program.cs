@@ -1,5 +1,6 @@
-// The start: registers the scenes and prefabs, starts the player on "Boot", then reads typed commands
-// (screen, tap N, drag N dx dy, type N text, key Escape, wait S, quit) and prints the screen after each.
+// The start: registers the scenes and prefabs, starts the player on "Boot" (or the scene named by the one argument),
+// then reads typed commands (screen, tap N, drag N dx dy, type N text, key Escape, wait S, pause, resume, quit) and
+// prints the screen after each.
 using System;
 using System.Globalization;
 using System.Text;
@@ -10,13 +11,14 @@ public static class Program
 {
     const float Settle = 1.2f;
 
-    public static int Main()
+    public static int Main(string[] args)
     {
         Console.OutputEncoding = Encoding.UTF8;
         Console.InputEncoding = Encoding.UTF8;
         Host.Register();
-        Player.Start("Boot");
-        Player.RunUntil(() => SceneManager.GetActiveScene().name == "Main" && UISceneManager.current != null, 30);
+        var first = args.Length > 0 ? args[0] : "Boot";
+        Player.Start(first);
+        if (first == "Boot") Player.RunUntil(() => SceneManager.GetActiveScene().name == "Main" && UISceneManager.current != null, 30);
         Player.RunFor(Settle);
         Print("start");
         string line;
@@ -33,6 +35,8 @@ public static class Program
                 case "type": ok = Player.Type(int.Parse(parts[1]), parts.Length > 2 ? line.Trim().Split(new[] { ' ' }, 3)[2] : ""); break;
                 case "key": Player.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), parts[1])); break;
                 case "wait": Player.RunFor(Number(parts[1])); break;
+                case "pause": Player.Pause(true); break;
+                case "resume": Player.Pause(false); break;
                 case "quit": Application.Quit(); break;
                 default: ok = false; break;
             }

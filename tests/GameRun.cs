@@ -13,6 +13,7 @@ public sealed class GameRun
     public readonly string DataPath;
     public readonly Dictionary<string, string> Env = new Dictionary<string, string>();
     public string Log { get; private set; } = "";
+    public string Scene;   // the scene the host starts on (its one argument); null: "Boot"
 
     public GameRun(string dataPath = null)
     {
@@ -40,7 +41,7 @@ public sealed class GameRun
     public List<Screen> Play(params string[] commands)
     {
         var dll = Path.Combine(AppContext.BaseDirectory, "example.dll");
-        var psi = new ProcessStartInfo("dotnet", "\"" + dll + "\"")
+        var psi = new ProcessStartInfo("dotnet", "\"" + dll + "\" " + Scene)
         {
             RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
             StandardOutputEncoding = Encoding.UTF8, StandardErrorEncoding = Encoding.UTF8, UseShellExecute = false,

@@ -9,11 +9,10 @@ using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using CA;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 // Jobs 10, 11, 16 and 27 against the servers stand-in (SERVERS_PORT), and the pages with the servers down.
-// The player's jobs run in the host program; other players' posts, the first commit's test scenes and the
+// The player's jobs and the first commit's test scenes run in the host program; other players' posts and the
 // cross-promotion rules run in this process through the game's own CloudSocial and CloudAtlas.
 [Collection("game")]
 public class ServerJobsTests
@@ -189,59 +188,42 @@ public class ServerJobsTests
         CloudAtlas.internalSessions = 0;
     }
 
+    // The first commit's Test scene: its ad shows from the second session on one data path.
     [Fact]
     public void TestSceneRequestsShowsAndClosesTheAd()
     {
-        var go = new GameObject("Test");
-        go.SetActive(false);
-        var test = go.AddComponent<Test>();
-        test.status = new GameObject("Status").AddComponent<Text>();
-        test.status.transform.SetParent(go.transform, false);
-        go.SetActive(true);
-        Assert.Equal("not init", test.status.text);
+        var run = new GameRun().WithServers();
+        run.Scene = "Test";
+        var s = run.Play("tap 2", "wait 2", "tap 4");
+        Assert.Equal("not init", s[0].Text("Canvas/Status"));
+        Assert.Equal("Get Ad success,canShow = False", s[2].Text("Canvas/Status"));
+        Assert.False(s[3].Has("CA_Portrait_Display"));
 
-        test.OnInit();
-        Assert.True(Player.RunUntil(() => test.status.text.StartsWith("Get Ad success,canShow = "), 10), test.status.text);
-        Database.totalSessionCount = Math.Max(Database.totalSessionCount, CloudAtlas.initSilentSessionCount);
-        test.OnShow();
-        var display = UnityEngine.Object.FindObjectOfType<Display>();
-        Assert.True(display.gameObject.activeInHierarchy);
-        Assert.Equal("Lanterns", display.appName.text);
-        Assert.NotNull(display.image.sprite);
-        display.close.onClick.Invoke();
-        Assert.False(display.gameObject.activeInHierarchy);
-        UnityEngine.Object.Destroy(go);
-        Player.RunFrames(1);
+        s = run.Play("tap 2", "wait 2", "tap 4", "tap 13");
+        Assert.Equal("Get Ad success,canShow = True", s[2].Text("Canvas/Status"));
+        Assert.Equal("Lanterns", s[3].Text("CA_Portrait_Display(Clone)/Panel/AppName"));
+        Assert.Equal(13, s[3].Find("CA_Portrait_Display(Clone)/Panel/Close [button]"));
+        Assert.False(s[3].Has("?? tap 13"));
+        Assert.False(s[4].Has("CA_Portrait_Display"));
     }
 
+    // The first commit's CloudTestExample scene posts the typed score, and its next start lists it; a score that is
+    // not a number posts nothing (the listener's exception is logged) and the scene goes on.
     [Fact]
     public void CloudTestExamplePostsAScoreThatItsBoardThenLists()
     {
-        CloudTestExample Build()
-        {
-            var go = new GameObject("CloudTestExample");
-            go.SetActive(false);
-            var example = go.AddComponent<CloudTestExample>();
-            example.button = new GameObject("Button").AddComponent<Button>();
-            example.input = new GameObject("InputField").AddComponent<InputField>();
-            go.SetActive(true);
-            return example;
-        }
         // Above any earlier run's score for u0 (the board keeps the better one), so only a listing after this post shows it.
         var score = ((int)(DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 1700000000)).ToString();
-        var log = new StringWriter();
-        var stderr = Console.Error;
-        Console.SetError(log);
-        try
-        {
-            var first = Build();
-            first.input.text = score;
-            first.button.onClick.Invoke();
-            Assert.True(Player.RunUntil(() => log.ToString().Contains("Complete post"), 10));
-            Build();
-            Assert.True(Player.RunUntil(() => log.ToString().Contains("[RankItem]name = testname,uuid = u0,score = " + score + ","), 10));
-        }
-        finally { Console.SetError(stderr); }
+        var run = new GameRun().WithServers();
+        run.Scene = "CloudTestExample";
+        var s = run.Play("type 1 " + score, "tap 2", "wait 2", "type 1 abc", "tap 2", "screen");
+        Assert.Equal(2, s[0].Find("Canvas/Button [button]"));
+        Assert.Single(Regex.Matches(run.Log, "Complete post"));
+        Assert.Contains("FormatException", run.Log);
+        Assert.Equal("abc", s[6].Text("Canvas/InputField"));
+
+        run.Play("wait 2");
+        Assert.Contains("[RankItem]name = testname,uuid = u0,score = " + score + ",", run.Log);
     }
 
     [Fact]

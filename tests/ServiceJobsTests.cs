@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using cn.sharesdk.unity3d;
 using GoogleMobileAds.Api;
 using UnityEngine;
@@ -123,7 +122,6 @@ public class ServiceJobsTests
         var sdk = root.GetComponent<ShareSDK>();
         var share = root.GetComponent<ShareBehaviour>();
         var endPage = UISceneManager.current.FindUIByName("PageEnd").gameObject;
-        var endShown = endPage.activeSelf;
         sdk.requests.Clear();
 
         // The menu's invite button (hidden by PageMenu) calls this.
@@ -147,18 +145,18 @@ public class ServiceJobsTests
         Assert.Equal("I solved Crossing in 12 steps. Can you do better?", wechat.text);
         Assert.Equal("Can you solve Crossing?", wechat.title);
 
-        // A ShareBoard button (the board stays hidden) shares the current level to one platform.
+        // A ShareBoard button shares the current level to one platform. The board hides itself once the end page
+        // shows, keeping the buttons of this language; the test makes the call a tap would.
         sdk.requests.Clear();
         GameController.LoadSave(0);
-        var go = new GameObject("Facebook");
-        go.transform.SetParent(root.transform, false);
-        go.AddComponent<Image>();
-        var button = go.AddComponent<Button>();
-        go.AddComponent<ShareCommonButton>().type = ShareCommonButton.PlatformType.Facebook;
-        button.onClick.Invoke();
+        UISceneManager.current.ToPage("PageEnd");
+        Player.RunFor(1);
+        var board = endPage.transform.Find("ShareBoard").GetComponent<ShareBoard>();
+        Assert.False(board.gameObject.activeSelf);
+        Assert.Equal(new[] { false, false, false, true, true }, board.chineseVersion.Concat(board.otherVersion).Select(b => b.gameObject.activeSelf));
+        board.otherVersion[1].onClick.Invoke();
         Player.RunFor(1.5f);
-        UnityEngine.Object.Destroy(go);
-        endPage.SetActive(endShown);
+        UISceneManager.current.Back();
         var r1 = Assert.Single(sdk.requests);
         Assert.Equal("ShowShareContentEditor", r1.method);
         Assert.Equal(PlatformType.Facebook, r1.platform);
@@ -167,29 +165,26 @@ public class ServiceJobsTests
         Assert.Equal(screenshot, r1.content.imagePath);
     }
 
+    // UmengManager from Boot on, the phone going to the background and back (job 2's interstitial on resume), quit;
+    // then the Example demo scene's two GUI buttons.
     [Fact]
     public void AnalyticsReportSessionAndLevels()
     {
-        var from = Umeng.Analytics.Calls.Count;
-        var example = new GameObject("Example").AddComponent<Example>();
-        Player.RunFrames(1);
-        Player.ClickGUI("StartLevel");
-        Player.RunFrames(1);
-        Player.ClickGUI("FinishLevel");
-        Player.RunFrames(1);
-        UnityEngine.Object.Destroy(example.gameObject);
-
-        // Pause and quit reach this one object as the engine's messages (Player.Pause and Application.Quit would
-        // reach the whole shared scene, and quitting ends the player).
-        var umeng = new GameObject("UmengManager").AddComponent<UmengManager>();
-        Player.RunFrames(1);
-        foreach (var message in new[] { "OnApplicationPause", "OnApplicationPause", "OnApplicationQuit" })
-            typeof(UmengManager).GetMethod(message, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(umeng, null);
-        UnityEngine.Object.Destroy(umeng.gameObject);
+        var run = new GameRun();
+        run.Play("pause", "resume", "quit");
+        var umeng = run.Log.Split('\n').Where(l => l.StartsWith("Umeng.") || l.StartsWith("GoogleMobileAds.InterstitialAd.Show")).ToList();
         Assert.Equal(new[] {
-            "Analytics.StartWithAppKeyAndChannelId(app key, App Store)", "Analytics.SetLogEnabled(True)",
-            "GA.StartLevel(your level name)", "GA.FinishLevel(your level name)",
-            "Analytics.onResume(app key, App Store)", "Analytics.onPause()", "Analytics.onResume(app key, App Store)",
-            "Analytics.onKillProcess()" }, Umeng.Analytics.Calls.Skip(from));
+            "Umeng.Analytics.onResume(, )", "Umeng.Analytics.StartWithAppKeyAndChannelId(YOUR_UMENG_APP_KEY, default)",
+            "Umeng.Analytics.onPause()", "Umeng.Analytics.onResume(YOUR_UMENG_APP_KEY, default)",
+            "GoogleMobileAds.InterstitialAd.Show(YOUR_ADMOB_INTERSTITIAL_UNIT_ID)", "Umeng.Analytics.onKillProcess()" }, umeng);
+
+        run.Scene = "Example";
+        var s = run.Play("tap 1", "tap 2");
+        Assert.Equal(1, s[0].Find("GUI/StartLevel [button]"));
+        Assert.Equal(2, s[0].Find("GUI/FinishLevel [button]"));
+        Assert.Equal(new[] {
+            "Umeng.Analytics.StartWithAppKeyAndChannelId(app key, App Store)", "Umeng.Analytics.SetLogEnabled(True)",
+            "Umeng.GA.StartLevel(your level name)", "Umeng.GA.FinishLevel(your level name)" },
+            run.Log.Split('\n').Where(l => l.StartsWith("Umeng.")));
     }
 }

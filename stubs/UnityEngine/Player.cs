@@ -177,6 +177,7 @@ namespace UnityEngine
             foreach (var mb in live) if (mb.m_EnabledSent && mb.m_Started) SendMessage(mb, "Update");
             StepCoroutines(false);
             foreach (var mb in s_Behaviours.ToList()) if (mb.m_EnabledSent && mb.m_Started) SendMessage(mb, "LateUpdate");
+            GUI.s_Drawn.Clear();
             foreach (var mb in s_Behaviours.ToList()) if (mb.m_EnabledSent && mb.m_Started) SendMessage(mb, "OnGUI");
             GUI.s_Clicks.Clear();
             StepCoroutines(true);

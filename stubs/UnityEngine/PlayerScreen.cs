@@ -10,6 +10,7 @@
 // sprite; (x, y) the RectTransform's anchoredPosition and (w, h) its sizeDelta. Marks: [button], [input], [tap] (other
 // click handler), [drag], [disabled] (a Selectable not interactable), [alpha a] (a Graphic whose colour alpha times
 // its CanvasGroups' alpha is below 1). Example: 4 Canvas/PageMenu/Start [button] "Start" image:btn (0, -120) (300, 90)
+// The buttons OnGUI drew in the last frame follow, as GUI/<label> [button] "<label>" (x, y) (w, h) of their Rect.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -83,6 +84,9 @@ namespace UnityEngine
                         .Append(Num(rt.sizeDelta.x)).Append(", ").Append(Num(rt.sizeDelta.y)).Append(')');
                 w.WriteLine(line);
             }
+            foreach (var b in GUI.s_Drawn)
+                w.WriteLine(++n + " GUI/" + b.Value + " [button] " + Quote(b.Value) + " (" + Num(b.Key.x) + ", " + Num(b.Key.y) + ") ("
+                    + Num(b.Key.width) + ", " + Num(b.Key.height) + ")");
         }
 
         static GameObject Numbered(int n)
@@ -158,9 +162,11 @@ namespace UnityEngine
             return clicked || dragging;
         }
 
-        /// <summary>Taps object n of the screen; false when there is no such object or nothing took the click.</summary>
+        /// <summary>Taps object n of the screen (an object or a GUI button); false when there is no such object or nothing took the click.</summary>
         public static bool Tap(int n)
         {
+            var gui = n - ShownObjects().Count - 1;
+            if (gui >= 0 && gui < GUI.s_Drawn.Count) return GUI.s_Clicks.Add(GUI.s_Drawn[gui].Value);
             var go = Numbered(n);
             return go != null && Pointer(go, 0, 0);
         }
