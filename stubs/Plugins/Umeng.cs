@@ -1,22 +1,16 @@
 // Stand-in for the Umeng analytics SDK (Analytics, GA); the SDK is not available here.
-// Nothing is sent anywhere: each call is logged to stderr and kept in Analytics.Calls for tests.
-using System.Collections.Generic;
+// Nothing is sent anywhere: each call is logged to stderr.
 using UnityEngine;
 
 namespace Umeng
 {
     public static class Analytics
     {
-        // Every call made, in order, as logged (e.g. "GA.StartLevel(1)").
-        public static readonly List<string> Calls = new List<string>();
-
         public static string AppKey { get; private set; }
         public static string ChannelId { get; private set; }
-        public static bool LogEnabled { get; private set; }
 
         internal static void Record(string call)
         {
-            Calls.Add(call);
             Debug.Log("Umeng." + call);
         }
 
@@ -29,7 +23,6 @@ namespace Umeng
 
         public static void SetLogEnabled(bool value)
         {
-            LogEnabled = value;
             Record("Analytics.SetLogEnabled(" + value + ")");
         }
 

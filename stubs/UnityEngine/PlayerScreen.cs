@@ -80,14 +80,13 @@ namespace UnityEngine
                     else if (c is Image image) line.Append(" image:").Append(image.sprite != null ? image.sprite.name : "none");
                 }
                 if (go.transform is RectTransform rt)
-                    line.Append(" (").Append(Num(rt.anchoredPosition.x)).Append(", ").Append(Num(rt.anchoredPosition.y)).Append(") (")
-                        .Append(Num(rt.sizeDelta.x)).Append(", ").Append(Num(rt.sizeDelta.y)).Append(')');
+                    line.Append(Box(rt.anchoredPosition.x, rt.anchoredPosition.y, rt.sizeDelta.x, rt.sizeDelta.y));
                 w.WriteLine(line);
             }
             foreach (var b in GUI.s_Drawn)
-                w.WriteLine(++n + " GUI/" + b.Value + " [button] " + Quote(b.Value) + " (" + Num(b.Key.x) + ", " + Num(b.Key.y) + ") ("
-                    + Num(b.Key.width) + ", " + Num(b.Key.height) + ")");
+                w.WriteLine(++n + " GUI/" + b.Value + " [button] " + Quote(b.Value) + Box(b.Key.x, b.Key.y, b.Key.width, b.Key.height));
         }
+        static string Box(float x, float y, float w, float h) { return " (" + Num(x) + ", " + Num(y) + ") (" + Num(w) + ", " + Num(h) + ")"; }
 
         static GameObject Numbered(int n)
         {
@@ -165,10 +164,10 @@ namespace UnityEngine
         /// <summary>Taps object n of the screen (an object or a GUI button); false when there is no such object or nothing took the click.</summary>
         public static bool Tap(int n)
         {
-            var gui = n - ShownObjects().Count - 1;
+            var shown = ShownObjects();
+            var gui = n - shown.Count - 1;
             if (gui >= 0 && gui < GUI.s_Drawn.Count) return GUI.s_Clicks.Add(GUI.s_Drawn[gui].Value);
-            var go = Numbered(n);
-            return go != null && Pointer(go, 0, 0);
+            return n >= 1 && gui < 0 && Pointer(shown[n - 1], 0, 0);
         }
 
         /// <summary>Drags object n by (dx, dy) screen pixels in a few steps; a move under the drag threshold is a tap.</summary>
