@@ -165,7 +165,7 @@ public class ServiceJobsTests
         Assert.Equal(screenshot, r1.content.imagePath);
     }
 
-    // UmengManager from Boot on, the phone going to the background and back (job 2's interstitial on resume), quit;
+    // UmengManager from Main on (its first report carries the key), the phone going to the background and back (job 2's interstitial on resume), quit;
     // then the Example demo scene's two GUI buttons.
     [Fact]
     public void AnalyticsReportSessionAndLevels()
@@ -174,7 +174,7 @@ public class ServiceJobsTests
         run.Play("pause", "resume", "quit");
         var umeng = run.Log.Split('\n').Where(l => l.StartsWith("Umeng.") || l.StartsWith("GoogleMobileAds.InterstitialAd.Show")).ToList();
         Assert.Equal(new[] {
-            "Umeng.Analytics.onResume(, )", "Umeng.Analytics.StartWithAppKeyAndChannelId(YOUR_UMENG_APP_KEY, default)",
+            "Umeng.Analytics.StartWithAppKeyAndChannelId(YOUR_UMENG_APP_KEY, default)", "Umeng.Analytics.onResume(YOUR_UMENG_APP_KEY, default)",
             "Umeng.Analytics.onPause()", "Umeng.Analytics.onResume(YOUR_UMENG_APP_KEY, default)",
             "GoogleMobileAds.InterstitialAd.Show(YOUR_ADMOB_INTERSTITIAL_UNIT_ID)", "Umeng.Analytics.onKillProcess()" }, umeng);
 
