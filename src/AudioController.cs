@@ -36,6 +36,8 @@ public class AudioController
             var clip = Resources.Load<AudioClip>("Audios/" + name);
             if (clip != null) {
                 _clipMap.Add(name, clip);
+            } else {
+                return;
             }
         }
 

@@ -128,7 +128,7 @@ public class CloudSocial
             return "NULL";
         }
         var status = www.responseHeaders["STATUS"].Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        if (status.Length != 3)
+        if (status.Length < 3)
             return "NULL";
         return status[1];
     }
@@ -355,7 +355,7 @@ public class CloudSocial
         if (extra != null)
         {
             str += "&extra={6}";
-            url = UPLOAD_URL + string.Format(str, rankKey, uuid, WWW.EscapeURL(name), score, check, forceUpdate ? 1 : 0, ToBase64(extra));
+            url = UPLOAD_URL + string.Format(str, rankKey, uuid, WWW.EscapeURL(name), score, check, forceUpdate ? 1 : 0, WWW.EscapeURL(ToBase64(extra)));
         }
         else
         {

@@ -24,6 +24,10 @@ public class CloudTestExample : MonoBehaviour
     {
         var req = CloudSocial.RequestRank("A_1_CW_1000");
         yield return req;
+        if (!req.success)
+        {
+            yield break;
+        }
         for (var i = 0; i < req.items.Count; i++)
         {
             Debug.Log(req.items[i].ToString());

@@ -75,6 +75,7 @@ public class IAPHelper :  IStoreListener
 		LoadingView.Show();
         extensions.GetExtension<IAppleExtensions>().RestoreTransactions((bool obj)=>{
         	LoadingView.Hide();
+        	inPurchasing = false;
         });
     }
 

@@ -307,9 +307,10 @@ public class PageMain : MonoBehaviour
             {
                 v = -v;
             }
-            Tween.Make(preGameBox.gameObject).MoveTo(new Vector3(-v, 0, 0)).Duration(1).Ease(Tween.EaseFunc.EaseOutQuad).Go(() =>
+            var slidingBox = preGameBox;
+            Tween.Make(slidingBox.gameObject).MoveTo(new Vector3(-v, 0, 0)).Duration(1).Ease(Tween.EaseFunc.EaseOutQuad).Go(() =>
             {
-                Destroy(preGameBox.gameObject);
+                Destroy(slidingBox.gameObject);
             });
         }
 

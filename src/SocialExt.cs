@@ -35,15 +35,13 @@ public class SocialExt
             Social.ReportScore(score, boardID, (result) =>
             {
                 Debug.Log("ReportScore:" + result);
-                // onDone is called here only when showLeaderBoard is true, and it gets true
-                // whatever result ReportScore gave.
                 if (showLeaderBoard)
                 {
                     Social.ShowLeaderboardUI();
-                    if (onDone != null)
-                    {
-                        onDone(true);
-                    }
+                }
+                if (onDone != null)
+                {
+                    onDone(result);
                 }
             });
         };

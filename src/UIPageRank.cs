@@ -267,9 +267,9 @@ public class UIPageRank : MonoBehaviour
                     Debug.LogError("No extra!");
                     return;
                 }
+                LoadingView.Hide();
                 // If the page is no longer active when the data arrives, the replay is not loaded.
                 if (!gameObject.activeInHierarchy) return;
-                LoadingView.Hide();
                 var record = new GameRecord();
                 record.Decode(replayStr);
                 var gameReplay = new GameReplay(record);
@@ -279,7 +279,10 @@ public class UIPageRank : MonoBehaviour
             });
             req.onCompleted += () =>
             {
-                Debug.LogError(req.error);
+                if (!req.success)
+                {
+                    Debug.LogError(req.error);
+                }
             };
         });
         // Only entries whose hasExtra is 1 have replay data, so only those rows can be tapped.

@@ -17,9 +17,9 @@ public class UmengManager : MonoBehaviour
     }
 
     //application sleep
-    void OnApplicationPause()
+    void OnApplicationPause(bool pauseStatus)
     {
-        // The handler receives no paused flag, so reports simply alternate, starting with pause.
+        isPause = pauseStatus;
         if (isPause)
         {
             Umeng.Analytics.onPause();
@@ -28,8 +28,6 @@ public class UmengManager : MonoBehaviour
         {
             Umeng.Analytics.onResume(Analytics.AppKey, Analytics.ChannelId);
         }
-
-        isPause = !isPause;
     }
 
     //application quit

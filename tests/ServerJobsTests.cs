@@ -188,10 +188,14 @@ public class ServerJobsTests
         CloudAtlas.internalSessions = 0;
     }
 
-    // The first commit's Test scene: its ad shows from the second session on one data path.
+    // The first commit's Test scene: its ad shows from the second session on one data path; a failed request shows its error.
     [Fact]
     public void TestSceneRequestsShowsAndClosesTheAd()
     {
+        var down = new GameRun { Scene = "Test" }.WithServers();
+        down.Env["https_proxy"] = "http://127.0.0.1:" + ClosedPort();
+        Assert.Contains("refused", down.Play("tap 2")[1].Text("Canvas/Status"));
+
         var run = new GameRun().WithServers();
         run.Scene = "Test";
         var s = run.Play("tap 2", "wait 2", "tap 4");
@@ -226,15 +230,20 @@ public class ServerJobsTests
         Assert.Contains("[RankItem]name = testname,uuid = u0,score = " + score + ",", run.Log);
     }
 
-    [Fact]
-    public void PagesFailQuietlyWhenTheServersAreDown()
+    static int ClosedPort()
     {
         var closed = new TcpListener(IPAddress.Loopback, 0);
         closed.Start();
         var port = ((IPEndPoint)closed.LocalEndpoint).Port;
         closed.Stop();
+        return port;
+    }
+
+    [Fact]
+    public void PagesFailQuietlyWhenTheServersAreDown()
+    {
         var run = new GameRun().WithServers();
-        run.Env["http_proxy"] = run.Env["https_proxy"] = "http://127.0.0.1:" + port;
+        run.Env["http_proxy"] = run.Env["https_proxy"] = "http://127.0.0.1:" + ClosedPort();
         var s = run.Play("tap 4", "type 14 Dan", "tap 15", "tap 6");
         var rank = s[3];
         Assert.Equal("PageRank", rank.Page);

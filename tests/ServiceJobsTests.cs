@@ -165,18 +165,18 @@ public class ServiceJobsTests
         Assert.Equal(screenshot, r1.content.imagePath);
     }
 
-    // UmengManager from Main on (its first report carries the key), the phone going to the background and back (job 2's interstitial on resume), quit;
-    // then the Example demo scene's two GUI buttons.
+    // UmengManager from Main on (its first report carries the key), the resume the engine sends at start, the phone going to the background and
+    // back (job 2's interstitial on a resume, once in ten minutes), quit; then the Example demo scene's two GUI buttons.
     [Fact]
     public void AnalyticsReportSessionAndLevels()
     {
         var run = new GameRun();
-        run.Play("pause", "resume", "quit");
+        run.Play("resume", "pause", "resume", "quit");
         var umeng = run.Log.Split('\n').Where(l => l.StartsWith("Umeng.") || l.StartsWith("GoogleMobileAds.InterstitialAd.Show")).ToList();
         Assert.Equal(new[] {
             "Umeng.Analytics.StartWithAppKeyAndChannelId(YOUR_UMENG_APP_KEY, default)", "Umeng.Analytics.onResume(YOUR_UMENG_APP_KEY, default)",
-            "Umeng.Analytics.onPause()", "Umeng.Analytics.onResume(YOUR_UMENG_APP_KEY, default)",
-            "GoogleMobileAds.InterstitialAd.Show(YOUR_ADMOB_INTERSTITIAL_UNIT_ID)", "Umeng.Analytics.onKillProcess()" }, umeng);
+            "Umeng.Analytics.onResume(YOUR_UMENG_APP_KEY, default)", "GoogleMobileAds.InterstitialAd.Show(YOUR_ADMOB_INTERSTITIAL_UNIT_ID)",
+            "Umeng.Analytics.onPause()", "Umeng.Analytics.onResume(YOUR_UMENG_APP_KEY, default)", "Umeng.Analytics.onKillProcess()" }, umeng);
 
         run.Scene = "Example";
         var s = run.Play("tap 1", "tap 2");

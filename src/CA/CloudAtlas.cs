@@ -29,6 +29,7 @@ namespace CA
         static CloudAtlas()
         {
             _mono = new GameObject("CloudAtlas").AddComponent<CloudAtlasMono>();
+            autoDisappearSeconds = 4; //default 4 
             
             if (!IsLastShowed)
             {
@@ -64,8 +65,6 @@ namespace CA
                 _icon = Database.Load(_adInfo.icon);
                 
             }
-            
-            autoDisappearSeconds = 4; //default 4 
         }
         
         public static event Action onAdCached;
@@ -163,10 +162,23 @@ namespace CA
                 req.BeginGetResponse(ar =>
                 {
                     _isFetching = false;
-                    var response = req.EndGetResponse(ar);
-                    var hrsp = response as HttpWebResponse;
-                    var stream = hrsp.GetResponseStream();
-                    var rspString = new System.IO.StreamReader(stream, Encoding.UTF8).ReadToEnd();
+                    string rspString;
+                    HttpStatusCode statusCode;
+                    try
+                    {
+                        using (var hrsp = (HttpWebResponse)req.EndGetResponse(ar))
+                        using (var reader = new System.IO.StreamReader(hrsp.GetResponseStream(), Encoding.UTF8))
+                        {
+                            statusCode = hrsp.StatusCode;
+                            rspString = reader.ReadToEnd();
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogException(e);
+                        _mono.RunOnUnityThread(() => CallError(e.Message));
+                        return;
+                    }
                     Debug.Log(rspString);
 
 
@@ -176,7 +188,7 @@ namespace CA
 
                         if (string.IsNullOrEmpty(r.id))
                         {
-                            _adInfo = null;
+                            _mono.RunOnUnityThread(() => _adInfo = null);
                         }
                         else
                         {
@@ -195,7 +207,7 @@ namespace CA
                     }
                     catch (Exception e)
                     {
-                        _adInfo = null;
+                        _mono.RunOnUnityThread(() => _adInfo = null);
                         Debug.LogException(e);
                     }
 
@@ -203,7 +215,7 @@ namespace CA
                     {
                         var eventid2 = "getad";
                         var attr2 = new Dictionary<string, string>();
-                        attr2.Add("retCode" , hrsp.StatusCode.ToString());
+                        attr2.Add("retCode" , statusCode.ToString());
                         attr2.Add("channel", channel);
                         attr2.Add("package",bundleIdentifier);
                         PostEvent(eventid2, attr2);

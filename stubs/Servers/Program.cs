@@ -113,7 +113,7 @@ string Rank(string action, string key, Dictionary<string, string> q)
                     if (force || (level ? score < e.Score : score > e.Score))
                     {
                         e.Score = score;
-                        e.Extra = q.GetValueOrDefault("extra")?.Replace(' ', '+');   // base64 arrives unescaped
+                        e.Extra = q.GetValueOrDefault("extra");
                         e.Time = ++clock;
                     }
                     return Answer(1, "ok");
