@@ -46,6 +46,10 @@ public class AssetBundlePathDict
         // Example: an unlisted "Assets/Ui/Hero/idle.png" tries "Assets/Ui/Hero", then "Assets/Ui",
         // and so on until an empty name returns null.
         var dir = Path.GetDirectoryName(assetPath);
+        if (dir != null)
+        {
+            dir = dir.Replace('\\', '/');
+        }
         return FindAssetBundleName(dir);
     }
 

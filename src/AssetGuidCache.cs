@@ -26,8 +26,10 @@ public class AssetGuidCache : ScriptableObject, ISerializationCallbackReceiver {
     }
 
     public static string GuidToPath(string guid) {
-        string r = string.Empty;
-        Singleton._cacheMap.TryGetValue(guid, out r);
+        string r;
+        if (!Singleton._cacheMap.TryGetValue(guid, out r)) {
+            r = string.Empty;
+        }
         return r;
     }
 

@@ -21,7 +21,9 @@ public class GameEventReceiver : MonoBehaviour {
     }
 
     void OnDestroy() {
-        GameEventManager.Singleton.Unregister(eventName, OnFire);
+        if (GameEventManager.Singleton != null) {
+            GameEventManager.Singleton.Unregister(eventName, OnFire);
+        }
     }
 
     void OnFire() {

@@ -217,6 +217,9 @@ public class SceneJumpManager : MonoBehaviour {
     }
 
     static IEnumerator _Back(string[] keepingScene = null) {
+        if (GetPreScene(1) == null) {
+            yield break;
+        }
         string fromScene = PopScene();
         string toScene = current;
         var fromConfig = GetConfig(fromScene);
@@ -230,6 +233,7 @@ public class SceneJumpManager : MonoBehaviour {
             yield return op;
         }
         if (op.IsCanceled) {
+            _sceneStack.Add(fromScene);
             yield break;
         }
         op.progress = 0.1F;
@@ -243,6 +247,7 @@ public class SceneJumpManager : MonoBehaviour {
             yield return op;
         }
         if (op.IsCanceled) {
+            _sceneStack.Add(fromScene);
             yield break;
         }
 
@@ -257,6 +262,7 @@ public class SceneJumpManager : MonoBehaviour {
                 yield return op;
             }
             if (op.IsCanceled) {
+                _sceneStack.Add(fromScene);
                 yield break;
             }
         }

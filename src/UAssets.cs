@@ -115,6 +115,7 @@ public class UAssets : MonoBehaviour
         if (bundleName == null)
         {
             Debug.LogError("Can not find bundleName by assetPath = " + assetPath);
+            return null;
         }
 
         string error;
@@ -124,9 +125,10 @@ public class UAssets : MonoBehaviour
             Debug.LogError(error);
         }
 
-        if (loadBundle.m_AssetBundle == null)
+        if (loadBundle == null || loadBundle.m_AssetBundle == null)
         {
             Debug.LogError("AssetBundle is null!:" + bundleName);
+            return null;
         }
 
         // Bundle asset names are stored lowercase; the dictionary lookup above used the path as
@@ -138,7 +140,7 @@ public class UAssets : MonoBehaviour
         if (typeof(MonoBehaviour).IsAssignableFrom(typeof(T)))
         {
             var prefab = loadBundle.m_AssetBundle.LoadAsset<GameObject>(assetPath);
-            asset = prefab.GetComponent<T>();
+            asset = prefab == null ? null : prefab.GetComponent<T>();
         }
         else
         {

@@ -28,7 +28,7 @@ public class DataTests
         var log = new StringWriter();
         var stderr = Console.Error;
         Console.SetError(log);
-        try { Assert.ThrowsAny<Exception>(() => UAssets.LoadAsset<Sprite>("Assets/Nowhere/x.png")); }
+        try { Assert.Null(UAssets.LoadAsset<Sprite>("Assets/Nowhere/x.png")); }
         finally { Console.SetError(stderr); }
         Assert.Contains("Can not find bundleName by assetPath = Assets/Nowhere/x.png", log.ToString());
     }
