@@ -72,6 +72,9 @@ public class TweenTests
         Tween.Make(inWorld).SetMatrixWorld().MoveTo(new Vector3(15, 0, 0)).Duration(0.2f).Go(() => done++);
         Tween.Make(back).Move(new Vector3(6, 0, 0)).Duration(0.2f).OnCompleted(() => done++).GoInverse();
         Assert.Equal(new Vector3(9, 0, 0), back.transform.localPosition);
+        var again = Lib.Node("Again", parent.transform);
+        Tween.Make(again).SetMatrixSpace(space.transform).MoveTo(new Vector3(1, 2, 0)).Duration(0.2f).Go().GoInverse();
+        Near(new Vector3(102, 4, 0), again.transform.position); // mapped once, not once per Go
         var scaled = Lib.Node("Scaled", parent.transform);
         Tween.Make(scaled).SetMatrixSpace(space.transform).ScaleTo(Vector3.one, Vector3.one).Duration(0.2f).Go();
         Near(new Vector3(2, 2, 2), scaled.transform.localScale); // a scale maps as a vector: no translation
@@ -177,6 +180,30 @@ public class TweenTests
     }
 
     [Fact]
+    public void TweenAnimationBunches_SharingAnAnimation_EachReportOnlyTheirOwnEnd()
+    {
+        var move = ScriptableObject.CreateInstance<TweenMoveAnimation>();
+        move.duration = 0.1f;
+        var fade = ScriptableObject.CreateInstance<TweenFadeAnimation>();
+        fade.duration = 0.2f;
+        var ends = new List<string>();
+        Func<string, TweenAnimationBase[], TweenAnimationBunch> bunch = (name, animations) =>
+        {
+            var b = new TweenAnimationBunch { onComplete = Lib.Event(() => ends.Add(name)) };
+            Lib.Set(b, "_animations", new List<TweenAnimationBase>(animations));
+            return b;
+        };
+        var go = Lib.Node("Bunches");
+        go.AddComponent<Image>();
+        bunch("move", new[] { move }).Play(go);
+        Player.RunFor(0.3f);
+        bunch("both", new TweenAnimationBase[] { move, fade }).Play(go); // move is not this bunch's last
+        Player.RunFor(0.4f);
+        Assert.Equal(new[] { "move", "both" }, ends);
+        UnityEngine.Object.Destroy(go);
+    }
+
+    [Fact]
     public void TweenBaseComponents_PlayWithTheirEase_CodeFunctionOrCurveAsset()
     {
         var quad = Lib.Node("MoveTo").AddComponent<TweenMoveTo>();
@@ -188,6 +215,8 @@ public class TweenTests
         Assert.Equal(2f, quad.transform.localPosition.x, 3);
 
         Assert.Equal(1.1f, CustomEase.GetEaseFunc("curve_scale")(0.7f), 3);
+        Assert.Equal(0.3f, CustomEase.GetEaseFunc("no_such_curve")(0.3f)); // a missing curve eases linearly
+        Assert.Equal(0.91f, Tween.EaseFunc.EaseInElastic(0.99f), 2); // nears 1 before the end, no snap
         var curve = Lib.Node("Move").AddComponent<TweenMove>();
         curve.delta = new Vector3(10, 0, 0);
         curve.time = 1;

@@ -204,16 +204,26 @@ public class LibraryPartsTests
         bool completed = false;
         anim.onCompleted.AddListener(() => completed = true);
         go.SetActive(true);
-        anim.Play("walk", mode);
-        var seen = new List<string> { image.sprite.name };
-        for (int i = 0; i < 40 && seen.Count < 5; i++)
+        Func<int, string> play = count =>
         {
-            Player.RunFrames(1);
-            if (image.sprite.name != seen.Last()) seen.Add(image.sprite.name);
-        }
-        Assert.Equal(frames, string.Join(" ", seen));
+            anim.Play("walk", mode);
+            var seen = new List<string> { image.sprite.name };
+            for (int i = 0; i < 40 && seen.Count < count; i++)
+            {
+                Player.RunFrames(1);
+                if (image.sprite.name != seen.Last()) seen.Add(image.sprite.name);
+            }
+            return string.Join(" ", seen);
+        };
+        Assert.Equal(frames, play(5));
         Assert.Equal(visibleAfter, image.enabled);
         Assert.Equal(!visibleAfter, completed);
+        if (mode == SpriteAnimation.PlayMode.PingPong)
+        {
+            Player.RunUntil(() => image.sprite.name == "2", 2);
+            Player.RunUntil(() => image.sprite.name == "1", 2); // on the way back, played again
+            Assert.Equal("0 1 2", play(3));
+        }
         UnityEngine.Object.Destroy(go);
     }
 

@@ -38,13 +38,14 @@ namespace UAnimation
                 var curve = loader(name);
                 if (curve != null)
                 {
-                    // Only found curves are cached, so a failed name is tried again on the next
-                    // call.
+                    // Only found curves are cached, so a failed name eases linearly and is tried
+                    // again on the next call.
                     _curveMap.Add(name, curve);
                 }
                 else
                 {
                     Debug.LogErrorFormat("Can not find a curve named: {0} at path:{1} ", name, name + ".asset");
+                    return Tween.EaseFunc.EaseLinear;
                 }
             }
 

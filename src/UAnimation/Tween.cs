@@ -466,9 +466,9 @@ namespace UAnimation
             static public float EaseInOutCubic(float t)
             {
                 t *= 2;
-                if (t < 1) return 0.5F * t * t * t * t;
+                if (t < 1) return 0.5F * t * t * t;
                 t -= 2;
-                return -0.5F * (t * t * t * t - 2);
+                return 0.5F * (t * t * t + 2);
             }
 
             //Elastic
@@ -479,7 +479,7 @@ namespace UAnimation
                 float amplitude = 2;
                 float s = t - 1;
                 t = s;
-                return -(Mathf.Pow(amplitude, 10 * s) * Mathf.Sin(t * 2 * Mathf.PI / period));
+                return -(Mathf.Pow(amplitude, 10 * s) * Mathf.Sin((t - period / 4) * 2 * Mathf.PI / period));
             }
 
             static public float EaseOutElastic(float t)
@@ -561,17 +561,18 @@ namespace UAnimation
         private Vector3 _fromPos;
         private bool _fromCurrent = true;
         private Vector3 _toPos;
+        private Vector3 _from, _to; // as given; Go maps them by the matrix each time
 
         public MoveTo From(Vector3 fromPos)
         {
-            _fromPos = fromPos;
+            _fromPos = _from = fromPos;
             _fromCurrent = false;
             return this;
         }
 
         public MoveTo To(Vector3 targetPos)
         {
-            _toPos = targetPos;
+            _toPos = _to = targetPos;
             return this;
         }
 
@@ -585,12 +586,12 @@ namespace UAnimation
             {
                 if (tween.enableMatrix)
                 {
-                    _fromPos = tween.matrix.MultiplyPoint3x4(_fromPos);
+                    _fromPos = tween.matrix.MultiplyPoint3x4(_from);
                 }
             }
             if (tween.enableMatrix)
             {
-                _toPos = tween.matrix.MultiplyPoint3x4(_toPos);
+                _toPos = tween.matrix.MultiplyPoint3x4(_to);
             }
         }
 
@@ -607,17 +608,18 @@ namespace UAnimation
         private Vector3 _startScale;
         private Vector3 _targetScale;
         private bool _fromCurrent = true;
+        private Vector3 _from, _to; // as given; Go maps them by the matrix each time
 
         public ScaleTo From(Vector3 fromScale)
         {
-            _startScale = fromScale;
+            _startScale = _from = fromScale;
             _fromCurrent = false;
             return this;
         }
 
         public ScaleTo To(Vector3 target)
         {
-            _targetScale = target;
+            _targetScale = _to = target;
             return this;
         }
 
@@ -631,12 +633,12 @@ namespace UAnimation
             {
                 if (tween.enableMatrix)
                 {
-                    _startScale = tween.matrix.MultiplyVector(_startScale);
+                    _startScale = tween.matrix.MultiplyVector(_from);
                 }
             }
             if (tween.enableMatrix)
             {
-                _targetScale = tween.matrix.MultiplyVector(_targetScale);
+                _targetScale = tween.matrix.MultiplyVector(_to);
             }
         }
 
@@ -747,12 +749,13 @@ namespace UAnimation
 
         internal override void Go()
         {
+            var delta = _delta;
             if (tween.enableMatrix)
             {
-                _delta = tween.matrix.MultiplyVector(_delta);
+                delta = tween.matrix.MultiplyVector(_delta);
             }
             _fromPos = tween.transform.localPosition;
-            _toPos = tween.transform.localPosition + _delta;
+            _toPos = tween.transform.localPosition + delta;
         }
 
         internal override void Update(float t)
@@ -822,7 +825,7 @@ namespace UAnimation
 
         internal override void Update(float t)
         {
-            _graphic.color = Color.LerpUnclamped(_fromColor, _toColor, t);
+            graphic.color = Color.LerpUnclamped(_fromColor, _toColor, t);
         }
     }
 

@@ -36,6 +36,8 @@ namespace UAnimation
             for (var i = 0; i < _animations.Count; i++)
             {
                 _animations[i].Play(go);
+                // Play has handed the callback to its tween; clear it so the shared asset keeps none.
+                _animations[i].onComplete = null;
             }
         }
     }
