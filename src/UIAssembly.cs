@@ -164,7 +164,7 @@ public class UIAssembly : MonoBehaviour
 
     public UIAssembly attachedUIAssembly
     {
-        get { return GetComponentInParent<UIAssembly>(); }
+        get { return transform.parent == null ? null : transform.parent.GetComponentInParent<UIAssembly>(); }
     }
 
     bool _isShown = false;

@@ -137,12 +137,17 @@ public class UIAssemblyCache : MonoBehaviour
                else
                {
                    AddToCache(path, ui);
-                   req.Pulse();
                }
+               req.Pulse();
            });
        };
         runtimeLoad();
         yield return req;
+        if (ui == null)
+        {
+            onDone();
+            yield break;
+        }
         ui.name = System.IO.Path.GetFileNameWithoutExtension(path);
         AttachUIToCurrentScene(ui);
         onDone();
@@ -158,10 +163,11 @@ public class UIAssemblyCache : MonoBehaviour
         Debug.Log("load ui at " + path);
 
         ui = LoadWithCustom(path);
-        if (ui != null)
+        if (ui == null)
         {
-            _cache.Add(path, ui);
+            return null;
         }
+        _cache.Add(path, ui);
         ui.name = System.IO.Path.GetFileNameWithoutExtension(path);
         AttachUIToCurrentScene(ui);
         return ui;

@@ -9,9 +9,11 @@ public class UIAssemblyDummy : MonoBehaviour
     bool _asyncMode;
 
     UIAssembly _ui;
+    bool _shown;
 
     public void Show()
     {
+        _shown = true;
         if (_asyncMode)
         {
             var action = UIAssemblyCache.LoadAsync(_source.assetPath);
@@ -19,7 +21,10 @@ public class UIAssemblyDummy : MonoBehaviour
             {
                 var ui = action.value as UIAssembly;
                 _ui = ui;
-                InternalShow();
+                if (_shown)
+                {
+                    InternalShow();
+                }
             });
         }
         else
@@ -36,6 +41,7 @@ public class UIAssemblyDummy : MonoBehaviour
     }
     public void Hide()
     {
+        _shown = false;
         if (_ui != null)
         {
             _ui.Hide();

@@ -63,7 +63,7 @@ public class UICollections : MonoBehaviour, ISerializationCallbackReceiver
     {
         if (_referenceMap.ContainsKey(key))
         {
-            return _referenceMap[key].gameObject;
+            return _referenceMap[key];
         }
         Debug.LogError(gameObject.name + ",UICollections not contains :" + key,this.gameObject);
         return null;

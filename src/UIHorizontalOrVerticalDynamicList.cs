@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -258,6 +259,8 @@ public abstract class UIHorizontalOrVerticalDynamicList : MonoBehaviour
         _oldDatas = _datas;
         _datas = new List<object>(_oldDatas);
         _datas.InsertRange(0, insertDatas);
+        _overrideItemSize = _overrideItemSize.ToDictionary(p => p.Key + insertDatas.Length, p => p.Value);
+        _forceDirtyMap = new HashSet<int>(_forceDirtyMap.Select(i => i + insertDatas.Length));
         _dirty = true;
     }
 
@@ -266,6 +269,8 @@ public abstract class UIHorizontalOrVerticalDynamicList : MonoBehaviour
         _oldDatas = _datas;
         _datas = new List<object>(_oldDatas);
         _datas.InsertRange(index, insertDatas);
+        _overrideItemSize = _overrideItemSize.ToDictionary(p => p.Key < index ? p.Key : p.Key + insertDatas.Length, p => p.Value);
+        _forceDirtyMap = new HashSet<int>(_forceDirtyMap.Select(i => i < index ? i : i + insertDatas.Length));
         _dirty = true;
     }
 

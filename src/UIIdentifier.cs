@@ -63,9 +63,9 @@ public class UIIdentifier : MonoBehaviour, ISerializationCallbackReceiver
     public void OnAfterDeserialize()
     {
         _params.Clear();
-        for (int i = 0; i < _pNames.Count; i++)
+        for (int i = 0; i < _pNames.Count && i < _pValues.Count; i++)
         {
-            _params.Add(_pNames[i], _pValues[i]);
+            _params[_pNames[i]] = _pValues[i];
         }
     }
 

@@ -298,7 +298,7 @@ public partial class UIScene
     public AsyncAction ToPageGroupAsync(string pageName)
     {
         var from = currentPageGroup;
-        var to = new UIPageGroup(this, _pageGroupStack.Count + 1);
+        var to = new UIPageGroup(this, _pageGroupStack.Count);
         to.debugOn = debugLogOn;
         if (debugLogOn)
         {
@@ -583,7 +583,7 @@ public partial class UIScene
             _uiassemblys.Add(ui.name, ui);
             if (onUIAttached != null)
             {
-                onUIAttached(name, ui);
+                onUIAttached(ui.name, ui);
             }
         }
     }

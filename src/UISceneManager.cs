@@ -25,6 +25,7 @@ public class UISceneManager
                 {
                     if (scenes[i].gameObject.activeInHierarchy)
                     {
+                        RegisterScene(scenes[i]);
                         SetActiveScene(scenes[i].name);
                     }
                 }

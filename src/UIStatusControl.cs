@@ -88,6 +88,7 @@ public class UIStatusControl : MonoBehaviour, ISerializationCallbackReceiver
         public StatusEventEntry(StatusEventType type)
         {
             _eventType = type;
+            _event = new UnityEvent();
         }
     }
 

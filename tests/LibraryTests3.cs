@@ -57,8 +57,8 @@ public class LibraryPartsTests
         var data = Enumerable.Range(0, 20).Cast<object>().ToList();
         list.Setup(new CommonPoolList.Config {
             minItemSize = 100, data = data,
-            onNew = () => { made++; return Lib.Node("Row").AddComponent<Text>().gameObject; },
-            onRefresh = (go, d) => go.GetComponent<Text>().text = d + mark });
+            onNew = () => { made++; var go = Lib.Node("Row"); go.AddComponent<LayoutElement>(); return go.AddComponent<Text>().gameObject; },
+            onRefresh = (go, d) => { go.GetComponent<Text>().text = d + mark; var e = go.GetComponent<LayoutElement>(); e.preferredWidth = e.preferredHeight = Equals(d, 0) ? 250 : -1; } });
         Func<string> rows = () => string.Join(" ", list.dynamicList.itemContainer.Cast<Transform>()
             .Where(t => t.gameObject.activeSelf).Select(t => t.GetComponent<Text>().text));
         Player.RunFrames(3);
@@ -76,6 +76,12 @@ public class LibraryPartsTests
         Player.RunFrames(2);
         Assert.Equal("17* new 19", rows());
         Assert.Equal(3, made);
+        // Row 0 (250 high, measured when it was shown) keeps its size when data is inserted before it.
+        list.dynamicList.InsertDataFront(new object[] { "a" });
+        list.dynamicList.InsertData(1, new object[] { "b" });
+        list.dynamicList.progress = 0;
+        list.dynamicList.UpdateIfDirty();
+        Assert.Equal("a* b* 0*", rows());
         UnityEngine.Object.Destroy(root);
     }
 
@@ -177,10 +183,13 @@ public class LibraryPartsTests
         var clone = UnityEngine.Object.Instantiate(prefab);
         var status = clone.GetComponent<UIStatusControl>();
         var mark = clone.transform.Find("Mark").gameObject;
+        int entered = 0;
+        status.GetStatus("off").EnsureEntry(UIStatusControl.StatusEventType.Enter).evt.AddListener(() => entered++);
         status.status = "on";
         Assert.True(mark.activeSelf);
         status.status = "off";
         Assert.False(mark.activeSelf);
+        Assert.Equal(1, entered); // an entry made at run time
         Assert.Throws<Exception>(() => status.status = "none");
         UnityEngine.Object.Destroy(clone);
     }
