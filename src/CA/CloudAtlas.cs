@@ -175,7 +175,6 @@ namespace CA
                     }
                     catch (Exception e)
                     {
-                        Debug.LogException(e);
                         _mono.RunOnUnityThread(() => CallError(e.Message));
                         return;
                     }
