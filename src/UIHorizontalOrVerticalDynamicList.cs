@@ -259,8 +259,7 @@ public abstract class UIHorizontalOrVerticalDynamicList : MonoBehaviour
         _oldDatas = _datas;
         _datas = new List<object>(_oldDatas);
         _datas.InsertRange(0, insertDatas);
-        _overrideItemSize = _overrideItemSize.ToDictionary(p => p.Key + insertDatas.Length, p => p.Value);
-        _forceDirtyMap = new HashSet<int>(_forceDirtyMap.Select(i => i + insertDatas.Length));
+        ShiftItemMarks(0, insertDatas.Length);
         _dirty = true;
     }
 
@@ -269,9 +268,15 @@ public abstract class UIHorizontalOrVerticalDynamicList : MonoBehaviour
         _oldDatas = _datas;
         _datas = new List<object>(_oldDatas);
         _datas.InsertRange(index, insertDatas);
-        _overrideItemSize = _overrideItemSize.ToDictionary(p => p.Key < index ? p.Key : p.Key + insertDatas.Length, p => p.Value);
-        _forceDirtyMap = new HashSet<int>(_forceDirtyMap.Select(i => i < index ? i : i + insertDatas.Length));
+        ShiftItemMarks(index, insertDatas.Length);
         _dirty = true;
+    }
+
+    // Measured sizes and dirty marks at or after index move on with their items.
+    private void ShiftItemMarks(int index, int count)
+    {
+        _overrideItemSize = _overrideItemSize.ToDictionary(p => p.Key < index ? p.Key : p.Key + count, p => p.Value);
+        _forceDirtyMap = new HashSet<int>(_forceDirtyMap.Select(i => i < index ? i : i + count));
     }
 
     public void OverrideItemSize(int dataIndex, float size)
