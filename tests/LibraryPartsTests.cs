@@ -12,7 +12,7 @@ using Xunit;
 
 #pragma warning disable 612, 618
 
-// Jobs 24-26: dynamic lists, events and inspector state, small components.
+// Dynamic lists, events and inspector state, small components.
 [Collection("game")]
 public class LibraryPartsTests
 {

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Jobs 1-9, 12 and 13 played through the host as a player does. Runs that cover several jobs are played once
+// The play jobs played through the host as a player does. Runs that cover several jobs are played once
 // and shared; the numbers typed were read from the screens the same commands print.
 [Collection("game")]
 public class PlayTests

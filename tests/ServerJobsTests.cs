@@ -11,7 +11,7 @@ using CA;
 using UnityEngine;
 using Xunit;
 
-// Jobs 10, 11, 16 and 27 against the servers stand-in (SERVERS_PORT), and the pages with the servers down.
+// Leaderboards, cross-promotion and the test scenes against the servers stand-in (SERVERS_PORT), and the pages with the servers down.
 // The player's jobs and the first commit's test scenes run in the host program; other players' posts and the
 // cross-promotion rules run in this process through the game's own CloudSocial and CloudAtlas.
 [Collection("game")]

@@ -8,7 +8,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 14, 15, 17, 18, 19 in the Main scene the host builds (MainScene). Where the game hides the button that
+// Store, ads, sign-in, sharing and analytics in the Main scene the host builds (MainScene). Where the game hides the button that
 // leads there, the test makes the call that button would make.
 [Collection("game")]
 public class ServiceJobsTests
@@ -166,7 +166,7 @@ public class ServiceJobsTests
     }
 
     // UmengManager from Main on (its first report carries the key), the resume the engine sends at start, the phone going to the background and
-    // back (job 2's interstitial on a resume, once in ten minutes), quit; then the Example demo scene's two GUI buttons.
+    // back (the interstitial on a resume, once in ten minutes), quit; then the Example demo scene's two GUI buttons.
     [Fact]
     public void AnalyticsReportSessionAndLevels()
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 #pragma warning disable 612, 618 // the animation assets are marked obsolete by the game
 
-// Job 22: tweens, their players, components and eases.
+// Tweens, their players, components and eases.
 [Collection("game")]
 public class TweenTests
 {
@@ -237,7 +237,7 @@ public class TweenTests
     }
 }
 
-// Job 23: Localize with fallback languages, LocalizeModule, LocalizeUIText.
+// Localize with fallback languages, LocalizeModule, LocalizeUIText.
 [Collection("game")]
 public class LocalizeTests
 {
