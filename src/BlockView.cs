@@ -183,7 +183,6 @@ public class BlockView : MonoBehaviour
     /// still animating toward it.
     /// </summary>
     public bool Move(Direction dir) {
-        var origin = _character.position;
         bool result = _character.Move(dir);
 
         if (result)
@@ -211,7 +210,7 @@ public class BlockView : MonoBehaviour
             // Duration is 0.2 seconds per cell of distance from where the image is now; for
             // example, a 220-pixel jump takes 0.2 s and a 110-pixel leftover from a drag takes 0.1
             // s.
-            var time = (targetPixelPosition - (transform as RectTransform).anchoredPosition).magnitude * 0.2f / (float)BlockSize;
+            var time = (targetPixelPosition - (transform as RectTransform).anchoredPosition).magnitude * 0.2f / BlockSize;
             // Zero distance would give a zero-length tween, so a small minimum duration is used
             // instead.
             if (time <= 0)

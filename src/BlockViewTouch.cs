@@ -122,8 +122,6 @@ public class BlockViewTouch : MonoBehaviour, IPointerDownHandler,
 
         var delta = evt.position - evt.pressPosition;
 
-        bool validMove = false;
-
         var origin = blockView.position;
 
         Direction dir = Direction.Down;

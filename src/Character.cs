@@ -48,8 +48,6 @@ public class Character
         // Any value other than the four directions leaves the piece where it is and returns false.
         bool result = false;
 
-        var originPosition = position;
-        
         if (dir == Direction.Right)
         {
             result = MoveRight();
@@ -173,11 +171,11 @@ public class Character
                 return false;
             }
 
-            int yt = 0;
+            int x = 0;
 
-            for (yt = min.x; yt < max.x; yt++)
+            for (x = min.x; x < max.x; x++)
             {
-                if (_map.data[yt, max.y] != "空")
+                if (_map.data[x, max.y] != "空")
                 {
                     return false;
                 }
@@ -194,14 +192,14 @@ public class Character
             return false;
         }
 
-        int yt = 0;
+        int x = 0;
 
-        for (yt = min.x; yt < max.x; yt++)
+        for (x = min.x; x < max.x; x++)
         {
             // The bottom row min.y moves to row max.y, so a 1x2 piece at y=0 ends up covering rows
             // 1 and 2.
-            _map.data[yt, max.y] = _map.data[yt, min.y];
-            _map.data[yt, min.y] = "空";
+            _map.data[x, max.y] = _map.data[x, min.y];
+            _map.data[x, min.y] = "空";
         }
 
         _position += new Point2(0, 1);
@@ -220,9 +218,9 @@ public class Character
                 return false;
             }
 
-            for (int yt = min.x; yt < max.x; yt++)
+            for (int x = min.x; x < max.x; x++)
             {
-                if (_map.data[yt, min.y - 1] != "空")
+                if (_map.data[x, min.y - 1] != "空")
                 {
                     return false;
                 }
@@ -239,13 +237,13 @@ public class Character
             return false;
         }
 
-        int yt = 0;
+        int x = 0;
 
-        for (yt = min.x; yt < max.x; yt++)
+        for (x = min.x; x < max.x; x++)
         {
             // The top row, max.y - 1, is copied into min.y - 1 and then cleared.
-            _map.data[yt, min.y - 1] = _map.data[yt, max.y - 1];
-            _map.data[yt, max.y - 1] = "空";
+            _map.data[x, min.y - 1] = _map.data[x, max.y - 1];
+            _map.data[x, max.y - 1] = "空";
         }
 
         _position += new Point2(0, -1);

@@ -415,6 +415,6 @@ public class CloudSocial
 
     static int GenerateCheck(int score)
     {
-        return (int)Mathf.Abs((float)CHECK * Mathf.Sin((float)score) + score / CHECK);
+        return (int)Mathf.Abs(CHECK * Mathf.Sin(score) + score / CHECK);
     }
 }

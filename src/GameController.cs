@@ -261,8 +261,7 @@ public class GameController
 		get
 		{
 			var step = TutorialData.steps[tutorialStep];
-			Character chara = CharacterManager.FindByPosition(step.from);
-			return chara;
+			return CharacterManager.FindByPosition(step.from);
 		}
 	}
 

@@ -83,8 +83,7 @@ public class MapSaveManager
 			string data = File.ReadAllText(path);
 			try
 			{
-				MapSave saver = MapSave.DecodeFromJson(data,asLevelIndex);
-				return saver;
+				return MapSave.DecodeFromJson(data,asLevelIndex);
 			}
 			catch(System.Exception e)
 			{

@@ -19,8 +19,7 @@ public class UIAssemblyDummy : MonoBehaviour
             var action = UIAssemblyCache.LoadAsync(_source.assetPath);
             action.OnCompleted(() =>
             {
-                var ui = action.value as UIAssembly;
-                _ui = ui;
+                _ui = action.value as UIAssembly;
                 if (_shown)
                 {
                     InternalShow();

@@ -48,7 +48,7 @@ public class UILevelEntry : MonoBehaviour {
 			}
 			GetComponent<Button> ().interactable = !value;
 			_best.gameObject.SetActive (!value);
-			_icon.color = value ? new Color (0.5f, 0.5f, 0.5f, 1):new Color(1,1,1,1);
+			_icon.color = value ? new Color (0.5f, 0.5f, 0.5f, 1):Color.white;
 		}
 	}
 

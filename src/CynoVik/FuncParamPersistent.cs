@@ -35,8 +35,7 @@ namespace CynoVik {
             if (t.IsPrimitive) {
                 var m = t.GetMethod("Parse", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static, null /*Binder*/, new System.Type[] { typeof(string) }, null);
                 try {
-                    var r = m.Invoke(null, new object[] { _json });
-                    this.value = r;
+                    this.value = m.Invoke(null, new object[] { _json });
                 } catch (Exception) {
                     this.value = TypeInternalUtil.GetDefaultValue(t);
                 }

@@ -46,8 +46,7 @@ namespace UAnimation
                     {
                         return Tween.EaseFunc.EaseLinear;
                     }
-                    var del = (Tween.EaseFunction)Delegate.CreateDelegate(typeof(Tween.EaseFunction), met);
-                    return del;
+                    return (Tween.EaseFunction)Delegate.CreateDelegate(typeof(Tween.EaseFunction), met);
                 }
                 if (curve == null)
                 {

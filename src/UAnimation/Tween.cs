@@ -385,8 +385,7 @@ namespace UAnimation
 
         public static Tween Make(GameObject o)
         {
-            var anim = o.AddComponent<Tween>();
-            return anim;
+            return o.AddComponent<Tween>();
         }
 
         public static Tween Make(GameObject o, bool clearAll)

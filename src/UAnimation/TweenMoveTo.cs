@@ -9,7 +9,7 @@ namespace UAnimation
 
         public override void Play()
         {
-            Tween t = Tween.Make(availableTarget).Duration(time).Ease(availableEaseFunc).MoveTo(position).IgnoreSystemTimeScale(ignoreTimeScale).Go(onComplete);
+            Tween.Make(availableTarget).Duration(time).Ease(availableEaseFunc).MoveTo(position).IgnoreSystemTimeScale(ignoreTimeScale).Go(onComplete);
         }
     }
 

@@ -10,10 +10,8 @@ namespace UAnimation
 
 		public override void Play(GameObject go)
 		{
-			var f = from;
-			var t = to;
-			go.transform.localRotation = Quaternion.Euler(f);
-			Tween.Make(go).Duration(duration).Delay(delay).RotateTo(t)
+			go.transform.localRotation = Quaternion.Euler(from);
+			Tween.Make(go).Duration(duration).Delay(delay).RotateTo(to)
 				.IgnoreSystemTimeScale(ignoreTimeScale).Mode(tweenMode).Ease(ease.func).Go(onComplete);
 		}
 	}
