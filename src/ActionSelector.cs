@@ -8,14 +8,14 @@ public class ActionSelector : MonoBehaviour
 {
 
     public Action<ActionSelectOp> onStartSelect;
-    public int defauActionltIndex;
+    public int defaultActionIndex;
 
     [SerializeField]
     ActionWayList _wayList;
 
     public void SelectDefault()
     {
-        StartCoroutine(_StartSelect(defauActionltIndex));
+        StartCoroutine(_StartSelect(defaultActionIndex));
     }
 
     public void Select(int index)

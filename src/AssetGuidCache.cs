@@ -51,10 +51,10 @@ public class AssetGuidCache : ScriptableObject, ISerializationCallbackReceiver {
 
     public void OnBeforeSerialize() {
         _caches.Clear();
-        foreach (var i in _cacheMap.Keys) {
+        foreach (var guid in _cacheMap.Keys) {
             var pair = new Pair();
-            pair.guid = i;
-            pair.path = _cacheMap[i];
+            pair.guid = guid;
+            pair.path = _cacheMap[guid];
             _caches.Add(pair);
         }
     }

@@ -116,8 +116,7 @@ public class AudioManager
 			}
 			_clips.Add(name, clip);
 		}
-		var c = _clips[name];
-		return c;
+		return _clips[name];
 	}
 
 	public static void Play(string name, float volume = 1f)
@@ -136,9 +135,9 @@ public class AudioManager
 	{
 		// Starts at the current music volume and writes each value the tween reports back into the
 		// music source.
-		return Tween.Make(musicSource.gameObject, true).ValueTo(musicSource.volume, targetVolumn, (obj) =>
+		return Tween.Make(musicSource.gameObject, true).ValueTo(musicSource.volume, targetVolumn, (volume) =>
 		{
-			musicSource.volume = obj;
+			musicSource.volume = volume;
 		}).Duration(duration).Go();
 	}
 }

@@ -48,7 +48,7 @@ public class Boot : MonoBehaviour {
         // Initialize AssetBundles
 		yield return UAssets.Initialize( new[] { "v2" } );
 
-        yield return UAssets.LoadAllAssetBundles( obj => Debug.LogError(obj) );
+        yield return UAssets.LoadAllAssetBundles( error => Debug.LogError(error) );
 
         if (IsChineseVersion) {
             // The 3 seconds include loading time; for example, 1 second of loading leaves 2

@@ -21,9 +21,9 @@ public class CameraAnim : MonoBehaviour {
 
         // The tween drives a value from 0 to 1, which is scaled to degrees; for example, 0.25
         // gives 90.
-        Tween.Make(this.gameObject).ValueTo(0, 1, obj =>
+        Tween.Make(this.gameObject).ValueTo(0, 1, progress =>
         {
-            twirl.angle = obj * 360;
+            twirl.angle = progress * 360;
         }).Duration(1f)
         .Go(()=>
         {
@@ -37,9 +37,9 @@ public class CameraAnim : MonoBehaviour {
         var twirl = GetComponent<Twirl>();
         twirl.enabled = true;
 
-        Tween.Make(this.gameObject).ValueTo(1, 0, obj =>
+        Tween.Make(this.gameObject).ValueTo(1, 0, progress =>
         {
-            twirl.angle = obj * 360;
+            twirl.angle = progress * 360;
         }).Duration(1f)
         .Go(() =>
         {

@@ -49,13 +49,13 @@ public class CharacterManager
         {
             // The level counts as solved when the "曹" piece's min corner is at (1,0), the same
             // cell BlockViewTouch checks for the exit.
-            var cc = FindByPosition(new Point2(1, 0));
-            if (cc == null)
+            var piece = FindByPosition(new Point2(1, 0));
+            if (piece == null)
             {
                 return false;
             }
 
-            if (cc.id == "曹")
+            if (piece.id == "曹")
             {
                 return true;
             }

@@ -5,9 +5,9 @@ public class DynamicUIPageCollection : ScriptableObject, ISerializationCallbackR
     [SerializeField] [ObjectType(typeof(UIAssembly), false)] ObjectLightRef[] _uiPages;
 
     public string FindAssetPath(string fileName) {
-        foreach (var i in _uiPages) {
-            if (i.fileNameWithoutExtension == fileName) {
-                return i.assetPath;
+        foreach (var page in _uiPages) {
+            if (page.fileNameWithoutExtension == fileName) {
+                return page.assetPath;
             }
         }
         return null;

@@ -94,7 +94,7 @@ public class GameBox : MonoBehaviour {
 
         var count = CharacterManager.count;
 
-        int soildChaos = 0;
+        int soldierCount = 0;
         _dict.Clear();
         for (int i = 0; i < count; i++)
         {
@@ -112,7 +112,7 @@ public class GameBox : MonoBehaviour {
             blockView.SetAvatarID(CharacterManager.Name2Index(character.id), 0);
 
             if (character.id == "兵") {
-                soildChaos ++;
+                soldierCount ++;
             }
 
             _dict.Add(character, blockView);

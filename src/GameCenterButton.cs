@@ -27,8 +27,8 @@ public class GameCenterButton : MonoBehaviour
 		}
 		else
 		{
-			Social.Active.localUser.Authenticate((bool obj)=>{
-	            if(obj)
+			Social.Active.localUser.Authenticate((bool authenticated)=>{
+	            if(authenticated)
 	            {
 	            	Social.ReportScore(GameController.unlockLevel,_rankID,(bool success) => {
 			            if(success)

@@ -13,8 +13,8 @@ public class GameEventManager : MonoBehaviour {
     Dictionary<string, List<UnityAction>> _eventMap = new Dictionary<string, List<UnityAction>>();
     void Awake() {
         var receivers = FindObjectsOfType<GameEventReceiver>();
-        foreach (var i in receivers) {
-            i.Register();
+        foreach (var receiver in receivers) {
+            receiver.Register();
         }
     }
 

@@ -151,15 +151,15 @@ public class GameRecord
 		return builder.ToString();
 	}
 
-	public void Decode(string textAsset)
+	public void Decode(string text)
 	{
 		_steps.Clear();
-		textAsset = textAsset.Trim();
-		if(string.IsNullOrEmpty(textAsset))
+		text = text.Trim();
+		if(string.IsNullOrEmpty(text))
 		{
 			return;
 		}
-		var lines = textAsset.Split(new[]{'\n'});
+		var lines = text.Split(new[]{'\n'});
 		int offset = 0;
 		if(bool.TryParse(lines[0],out _completed))
 		{

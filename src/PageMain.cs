@@ -261,7 +261,7 @@ public class PageMain : MonoBehaviour
             });
     }
 
-    private void TransitToLevel(MapSave save, bool dir)
+    private void TransitToLevel(MapSave save, bool forward)
     {
         GameController.isInTutorial = GameController.shouldEnableTutorial;
         tutorialRoot.SetActive(false);
@@ -283,11 +283,11 @@ public class PageMain : MonoBehaviour
 
             newGameBox.LoadLevel(save, false);
 
-            var newRtf = newGameBox.transform.transform as RectTransform;
+            var newRtf = newGameBox.transform as RectTransform;
             newRtf.SetAsFirstSibling();
 
             var v = newRtf.rect.width;
-            if (!dir)
+            if (!forward)
             {
                 v = -v;
             }
@@ -303,7 +303,7 @@ public class PageMain : MonoBehaviour
         if (preGameBox != null)
         {
             var v = (preGameBox.transform as RectTransform).rect.width;
-            if (!dir)
+            if (!forward)
             {
                 v = -v;
             }

@@ -29,12 +29,12 @@ public class PageReplay : MonoBehaviour {
 			UISceneManager.current.ToPageAdditive ("PageReplayEnd");
 		} else {
 			GameRecord.Step step = GameController.replay.currentStep;
-			var sChar = CharacterManager.FindByPosition (step.from);
-			if (sChar == null) {
+			var character = CharacterManager.FindByPosition (step.from);
+			if (character == null) {
 				throw new System.Exception ("Can not find character at "+step.from);
 			}
-			var bv = gameBox.FindBlockView (sChar);
-			bv.Move (step.dir);
+			var blockView = gameBox.FindBlockView (character);
+			blockView.Move (step.dir);
 			GameController.NextStep ();
 			_nextBtn.GetComponentInChildren<Text> ().text = Localize.GetValue ("replay_next");
 		}

@@ -162,8 +162,8 @@ public class SceneJumpManager : MonoBehaviour {
                 }
                 toBeUnloadScenes.Add(s.name);
             }
-            foreach (var i in toBeUnloadScenes) {
-                SceneManager.UnloadScene(i);
+            foreach (var sceneName in toBeUnloadScenes) {
+                SceneManager.UnloadScene(sceneName);
             }
             asyncOp = SceneManager.LoadSceneAsync(toScene, LoadSceneMode.Additive);
             asyncOp.allowSceneActivation = false;

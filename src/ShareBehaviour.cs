@@ -139,8 +139,8 @@ public class ShareBehaviour : MonoBehaviour {
 	private cn.sharesdk.unity3d.ShareContent CreateLevelContent(cn.sharesdk.unity3d.PlatformType plat, int step, string levelName,bool passed=true,bool onkey=false) {
 		cn.sharesdk.unity3d.ShareContent content = new cn.sharesdk.unity3d.ShareContent ();
 
-		string cb = passed ? "share_wechat_des" : "share_invite_friend_des";
-		string des = ULocalization.Localize.GetValue(cb,new object[]{step,levelName});
+		string desKey = passed ? "share_wechat_des" : "share_invite_friend_des";
+		string des = ULocalization.Localize.GetValue(desKey,new object[]{step,levelName});
 		if (plat == cn.sharesdk.unity3d.PlatformType.WeChat || plat == cn.sharesdk.unity3d.PlatformType.WeChatMoments) {
 			content.SetUrl(GameController.FREE_VERSION_DOWNLOAD_URL);
 			content.SetUrlDescription (des);
@@ -178,8 +178,7 @@ public class ShareBehaviour : MonoBehaviour {
 
 	private string  saveScreenshotPath {
 		get {
-			string p = "screenshot.png";
-			return p;
+			return "screenshot.png";
 		}
 	}
 

@@ -92,7 +92,7 @@ public class SpriteAnimation : MonoBehaviour
         Stop();
 
         _spriteIndex = 0;
-        _flag = 1;
+        _pingPongStep = 1;
         _updateCoroutine = StartCoroutine(_Update());
         if (resize)
         {
@@ -148,7 +148,7 @@ public class SpriteAnimation : MonoBehaviour
 
     WaitForSeconds _waitForSeconds;
 
-    int _flag = 1;
+    int _pingPongStep = 1;
 
 
     IEnumerator _Update()
@@ -167,16 +167,16 @@ public class SpriteAnimation : MonoBehaviour
 
             if (_playMode == PlayMode.PingPong)
             {
-                _spriteIndex = _spriteIndex + _flag;
-                // With four frames the index runs 0,1,2,3,2,1,0,1 and so on, the flag flipping at
+                _spriteIndex = _spriteIndex + _pingPongStep;
+                // With four frames the index runs 0,1,2,3,2,1,0,1 and so on, the step flipping at
                 // each end.
-                if (_flag == 1 && _spriteIndex == _currentSeq.Count - 1)
+                if (_pingPongStep == 1 && _spriteIndex == _currentSeq.Count - 1)
                 {
-                    _flag = -1;
+                    _pingPongStep = -1;
                 }
-                else if (_flag == -1 && _spriteIndex == 0)
+                else if (_pingPongStep == -1 && _spriteIndex == 0)
                 {
-                    _flag = 1;
+                    _pingPongStep = 1;
                 }
             }
             else

@@ -16,9 +16,9 @@ public class Test : MonoBehaviour
             status.text = "Get Ad success,canShow = " + CloudAtlas.canShow;
         };
         
-        CloudAtlas.onRequestError += (obj) =>
+        CloudAtlas.onRequestError += (error) =>
         {
-            status.text = obj;
+            status.text = error;
         };
         
         CloudAtlas.internalHour = 0;

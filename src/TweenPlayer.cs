@@ -131,8 +131,8 @@ public class TweenPlayer : MonoBehaviour
 								select arg.type).ToArray();
 			MethodInfo m = objType.GetMethod(_funcName, paramType);
 
-			var pp = _params.Select(arg => arg.value).ToArray();
-			m.Invoke(obj, pp);
+			var paramValues = _params.Select(arg => arg.value).ToArray();
+			m.Invoke(obj, paramValues);
 		}
 
 		public void Set(MethodInfo method)
@@ -198,8 +198,7 @@ public class TweenPlayer : MonoBehaviour
 			if (type.IsPrimitive)
 			{
 				var m = type.GetMethod("Parse", BindingFlags.Static | BindingFlags.Public, null, new Type[] { typeof(string) }, null);
-				var val = m.Invoke(null, new object[] { _json });
-				value = val;
+				value = m.Invoke(null, new object[] { _json });
 			}
 			else
 			{

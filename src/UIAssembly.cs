@@ -148,15 +148,15 @@ public class UIAssembly : MonoBehaviour
     {
         get
         {
-            var f = transform.parent;
-            while (f != null)
+            var parent = transform.parent;
+            while (parent != null)
             {
-                var scene = f.GetComponent<UIScene>();
+                var scene = parent.GetComponent<UIScene>();
                 if (scene != null)
                 {
                     return scene;
                 }
-                f = f.parent;
+                parent = parent.parent;
             }
             return null;
         }

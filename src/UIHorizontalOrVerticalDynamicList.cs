@@ -307,8 +307,8 @@ public abstract class UIHorizontalOrVerticalDynamicList : MonoBehaviour
 
     private RectTransform RequestItem(int dataIndex, int renderIndex, int siblingIndex)
     {
-        var obj = _datas[dataIndex];
-        var item = (RectTransform)_onRequestItem(obj, dataIndex);
+        var data = _datas[dataIndex];
+        var item = _onRequestItem(data, dataIndex);
         if (item == null)
         {
             return null;
@@ -538,7 +538,7 @@ public abstract class UIHorizontalOrVerticalDynamicList : MonoBehaviour
             }
             var renderIndex = forceStartIndex - _renderDataStartIndex;
             var siblingIndex = RecycleItem(renderIndex);
-            var item = RequestItem(forceStartIndex, renderIndex, siblingIndex);
+            RequestItem(forceStartIndex, renderIndex, siblingIndex);
             forceStartIndex++;
         }
         _oldDatas = null;
@@ -574,7 +574,7 @@ public abstract class UIHorizontalOrVerticalDynamicList : MonoBehaviour
         {
             for (int i = Mathf.Min(_renderDataStartIndex - 1, endIndex); i >= startIndex; i--)
             {
-                var item = RequestItem(i, 0, 0);
+                RequestItem(i, 0, 0);
             }
             _renderDataStartIndex = startIndex;
         }
@@ -582,7 +582,7 @@ public abstract class UIHorizontalOrVerticalDynamicList : MonoBehaviour
         {
             for (int i = Mathf.Max(_renderDataEndIndex + 1, startIndex); i <= endIndex; i++)
             {
-                var item = RequestItem(i, _renderTransforms.Count, _itemContainer.childCount);
+                RequestItem(i, _renderTransforms.Count, _itemContainer.childCount);
             }
             _renderDataEndIndex = endIndex;
         }

@@ -48,12 +48,12 @@ public class UIPage : UIAssembly
 
     void OnHideEnd()
     {
-        int ofI, ofL;
+        int groupIndex, pageIndex;
         var scene = attachedScene;
         if (scene != null)
         {
-            scene.LastIndexOfPage(name, out ofI, out ofL);
-            if (ofI < 0)
+            scene.LastIndexOfPage(name, out groupIndex, out pageIndex);
+            if (groupIndex < 0)
             {
                 FireEvent(UIEventType.OnPopup);
             }

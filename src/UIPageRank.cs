@@ -235,13 +235,13 @@ public class UIPageRank : MonoBehaviour
 
     void CreateGlobalItem(int index, CloudSocial.RankItem dataItem)
     {
-        var c = UAssets.LoadInstantiate<RankItem>("Assets/Prefabs/RankItem.prefab");
-        c.transform.SetParent(_globalLayout.transform, false);
-        c.rank = index;
-        c.userName = dataItem.name;
+        var rankItem = UAssets.LoadInstantiate<RankItem>("Assets/Prefabs/RankItem.prefab");
+        rankItem.transform.SetParent(_globalLayout.transform, false);
+        rankItem.rank = index;
+        rankItem.userName = dataItem.name;
         // The score arrives as a string and int.Parse throws if it is not an integer.
-        c.score = int.Parse(dataItem.score);
-        c.isMe = (dataItem.uuid == GameController.UUID);
+        rankItem.score = int.Parse(dataItem.score);
+        rankItem.isMe = (dataItem.uuid == GameController.UUID);
     }
 
     void CreateLevelItem(int index, CloudSocial.RankItem dataItem)

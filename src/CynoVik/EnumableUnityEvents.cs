@@ -22,8 +22,8 @@ namespace CynoVik {
 		[SerializeField] string _enumName;
 		[SerializeField] FunctionGroupPersistent _evt;
 
-		public EnumableUnityEventEntry(Enum enumType) {
-			_enumName = enumType.ToString();
+		public EnumableUnityEventEntry(Enum enumValue) {
+			_enumName = enumValue.ToString();
 		}
 		public string enumName {
 			get {

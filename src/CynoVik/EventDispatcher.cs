@@ -58,8 +58,8 @@ namespace CynoVik {
         [SerializeField] FunctionGroupPersistent _persistentCalls;
         UnityAction _runtimeCall;
 
-        public EventEntry(string type) {
-            _eventName = type;
+        public EventEntry(string eventName) {
+            _eventName = eventName;
         }
         public string eventName {
             get {
