@@ -94,7 +94,6 @@ public class GameBox : MonoBehaviour {
 
         var count = CharacterManager.count;
 
-        int soldierCount = 0;
         _dict.Clear();
         for (int i = 0; i < count; i++)
         {
@@ -110,10 +109,6 @@ public class GameBox : MonoBehaviour {
             blockView.Bind(character);
 
             blockView.SetAvatarID(CharacterManager.Name2Index(character.id), 0);
-
-            if (character.id == "兵") {
-                soldierCount ++;
-            }
 
             _dict.Add(character, blockView);
         }

@@ -163,7 +163,7 @@ public class GameController
 	{
 		if(Social.Active.localUser.authenticated)
 		{
-			Social.ReportScore(unlockLevel,"grp.Klotski_TotalPass",(bool obj)=>{
+			Social.ReportScore(unlockLevel,"grp.Klotski_TotalPass",(bool success)=>{
 				
 			});
 		}
